@@ -1,0 +1,285 @@
+using NorvaDex.Utils;
+using UnityEngine;
+
+/// <summary>
+/// Popup for the music and sound bars and the steering mode. Each step it animates the hint for the
+/// mode in use.
+/// </summary>
+public class SettingDlg : BasePopupUI
+{
+    private Transform trans;
+    private Bounds bounds;
+    private Bar musicBar;
+    private Bar soundBar;
+    private UISpriteAnimation slipBtn;
+    private UISpriteAnimation gravityBtn;
+    private Transform finger;
+    private Vector3 gravityOriginAngle;
+    private float angleDis;
+    private float moveDis;
+    private Vector3 fingerOriginPos;
+
+    public SettingDlg()
+    {
+        this.gravityOriginAngle = Vector3.zero;
+        this.angleDis = 1f;
+        this.moveDis = 0.8f;
+        this.fingerOriginPos = Vector3.zero;
+    }
+
+    private void FixedUpdate()
+    {
+        if (Input.GetMouseButtonDown(0))
+        {
+            // 点击空白隐藏
+            if (!this.bounds.IntersectRay(UICamera.mainCamera.ScreenPointToRay(Input.mousePosition)))
+            {
+                this.Hide();
+            }
+        }
+
+        if (Input.GetKeyDown(KeyCode.Escape) || Input.GetKeyDown(KeyCode.Home))
+        {
+            this.Hide();
+        }
+
+        // In gravity mode the finger is reset and the icon rocks about ±30° at 1° per step.
+        // Mathf.DeltaAngle is needed because localEulerAngles reads -5° as 355°.
+        if (LocalDB.useGravitySensor)
+        {
+            this.finger.localPosition = this.fingerOriginPos;
+            Vector3 localEulerAngles = this.gravityBtn.transform.localEulerAngles;
+            float num = Mathf.DeltaAngle(localEulerAngles.z, 0f);
+            if (num > 30f || num < -30f)
+            {
+                this.angleDis = -this.angleDis;
+            }
+            localEulerAngles.z += this.angleDis;
+            this.gravityBtn.transform.localEulerAngles = localEulerAngles;
+            return;
+        }
+
+        // In slip mode the icon angle is restored and the finger slides between -10 and 30 at 0.8
+        // per step. Each limit is overshot by at most one step before turning.
+        this.gravityBtn.transform.localEulerAngles = this.gravityOriginAngle;
+        Vector3 localPosition = this.finger.localPosition;
+        if (localPosition.x > 30f || localPosition.x < -10f)
+        {
+            this.moveDis = -this.moveDis;
+        }
+        localPosition.x += this.moveDis;
+        this.finger.localPosition = localPosition;
+    }
+
+    public override void Show()
+    {
+        base.Show();
+        // The first Show caches the parts. The collider is on only while its bounds are read,
+        // since a disabled collider reports empty bounds. Those bounds decide the tap-outside
+        // check.
+        if (this.trans == null)
+        {
+            this.trans = base.transform;
+            base.collider.enabled = true;
+            this.bounds = base.collider.bounds;
+            this.musicBar = new Bar("music", this.trans.Find("MusicBar"));
+            this.soundBar = new Bar("sound", this.trans.Find("SoundBar"));
+            base.collider.enabled = false;
+            Transform parent = this.trans.Find("Slip");
+            this.slipBtn = parent.Find("Icon").GetComponent<UISpriteAnimation>();
+            this.slipBtn.RebuildSpriteList();
+            this.finger = parent.Find("Finger");
+            this.fingerOriginPos = this.finger.localPosition;
+            this.gravityBtn = this.trans.Find("Gravity").Find("Icon").GetComponent<UISpriteAnimation>();
+            this.gravityBtn.RebuildSpriteList();
+            this.gravityOriginAngle = this.gravityBtn.transform.localEulerAngles;
+        }
+        // The popup grows from 30% to its current scale over 0.4 s with a bounce.
+        Vector3 localScale = this.trans.localScale;
+        this.trans.localScale = localScale * 0.3f;
+        Go.to(this.trans, 0.4f, new GoTweenConfig().scale(localScale, false).setEaseType(GoEaseType.BounceOut));
+        // The two icons always show opposite frames: frame 0 marks the mode in use.
+        if (LocalDB.useGravitySensor)
+        {
+            this.slipBtn.gotoAndStop(1);
+            this.gravityBtn.gotoAndStop(0);
+        }
+        else
+        {
+            this.slipBtn.gotoAndStop(0);
+            this.gravityBtn.gotoAndStop(1);
+        }
+        this.musicBar.updateValue(LocalDB.musicVolume);
+        this.soundBar.updateValue(LocalDB.soundVolume);
+        base.enabled = true;
+    }
+
+    public void OnClick()
+    {
+        SoundManager.PlaySound(0, -1f, false, 0f);
+        string name = UICamera.lastHit.transform.name;
+        switch (name)
+        {
+            // Tapping either button toggles the mode rather than selecting it.
+            case "Slip":
+                if (LocalDB.useGravitySensor)
+                {
+                    this.slipBtn.gotoAndStop(0);
+                    this.gravityBtn.gotoAndStop(1);
+                    LocalDB.updateUseGravity(false);
+                }
+                else
+                {
+                    this.slipBtn.gotoAndStop(1);
+                    this.gravityBtn.gotoAndStop(0);
+                    LocalDB.updateUseGravity(true);
+                }
+                break;
+
+            case "Gravity":
+                if (!LocalDB.useGravitySensor)
+                {
+                    this.slipBtn.gotoAndStop(1);
+                    this.gravityBtn.gotoAndStop(0);
+                    LocalDB.updateUseGravity(true);
+                    return;
+                }
+                this.slipBtn.gotoAndStop(0);
+                this.gravityBtn.gotoAndStop(1);
+                LocalDB.updateUseGravity(false);
+                break;
+        }
+    }
+}
+
+/// <summary>
+/// Popup selling three shield packs for coins during a race; the game is paused while it shows.
+/// </summary>
+public class ShieldNoEnough : BasePopupUI
+{
+    public Transform shieldModel1;
+    public Transform shieldModel2;
+    public Transform shieldModel3;
+    private Camera effectCamera;
+    private Transform shield1;
+    private Transform shield2;
+    private Transform shield3;
+    private AnimNum goldNum1;
+    private AnimNum goldNum2;
+    private AnimNum goldNum3;
+    private Vector3 rotateDis;
+
+    public ShieldNoEnough()
+    {
+        this.rotateDis = Vector3.zero;
+    }
+
+    private void FixedUpdate()
+    {
+        this.shield1.localEulerAngles += this.rotateDis;
+        this.shield2.localEulerAngles += this.rotateDis;
+        this.shield3.localEulerAngles += this.rotateDis;
+    }
+
+    public override void Show()
+    {
+        // Nothing happens if the popup is already up, the car is dying, or another popup is
+        // showing. The game is paused only when Game.instance exists.
+        if (CommonUtil.GetActive(base.gameObject) || PlayerCar.dying)
+        {
+            return;
+        }
+        if (BasePopupUI.HasUIShow())
+        {
+            return;
+        }
+        if (Game.instance != null)
+        {
+            Game.instance.pause(true);
+        }
+        if (this.effectCamera == null)
+        {
+            // The shields spin 10° about z per fixed step.
+            this.rotateDis.z = 10f;
+            this.effectCamera = this.shieldModel1.parent.parent.GetComponent<Camera>();
+            this.shield1 = this.shieldModel1.Find("Shield");
+            this.shield2 = this.shieldModel2.Find("Shield");
+            this.shield3 = this.shieldModel3.Find("Shield");
+            Transform transform = base.transform;
+            this.goldNum1 = transform.Find("Buy1").Find("GoldNum1").GetComponent<AnimNum>();
+            this.goldNum2 = transform.Find("Buy2").Find("GoldNum2").GetComponent<AnimNum>();
+            this.goldNum3 = transform.Find("Buy3").Find("GoldNum3").GetComponent<AnimNum>();
+        }
+        this.goldNum1.setNum(Global.SHIELD_PRICE[0] - -9476892);
+        this.goldNum2.setNum(Global.SHIELD_PRICE[1] - -9476892);
+        this.goldNum3.setNum(Global.SHIELD_PRICE[2] - -9476892);
+        // Depth 25 makes the effect camera draw after cameras of lower depth.
+        this.effectCamera.depth = 25f;
+        CommonUtil.SetActiveRecursively(this.shieldModel1.gameObject, true);
+        CommonUtil.SetActiveRecursively(this.shieldModel2.gameObject, true);
+        CommonUtil.SetActiveRecursively(this.shieldModel3.gameObject, true);
+        base.Show();
+        base.enabled = true;
+    }
+
+    public void OnClick()
+    {
+        string name = UICamera.lastHit.transform.name;
+        switch (name)
+        {
+            case "Buy1":
+                this.buy(0);
+                return;
+
+            case "Buy2":
+                this.buy(1);
+                return;
+
+            case "Buy3":
+                this.buy(2);
+                return;
+
+            case "Close":
+                SoundManager.PlaySound(0, -1f, false, 0f);
+                this.Hide();
+                Game.instance.resume(true);
+                return;
+
+            default:
+                return;
+        }
+    }
+
+    public override void Hide()
+    {
+        CommonUtil.SetActiveRecursively(this.shieldModel1.gameObject, false);
+        CommonUtil.SetActiveRecursively(this.shieldModel2.gameObject, false);
+        CommonUtil.SetActiveRecursively(this.shieldModel3.gameObject, false);
+        base.Hide();
+    }
+
+    private void buy(int id)
+    {
+        SoundManager.PlaySound(1, -1f, false, 0f);
+        // Gold is reloaded before the price check. The popup closes whether or not the purchase
+        // goes through.
+        LocalDB.resetGold();
+        this.Hide();
+        if (LocalDB.gold >= Global.SHIELD_PRICE[id] - -9476892)
+        {
+            LocalDB.updateGold(-(Global.SHIELD_PRICE[id] - -9476892));
+            LocalDB.updateShield(Global.SHIELD_COUNT[id]);
+            // If the car is ready, unshielded, not dying and not finished, one of the new shields
+            // is spent at once to turn the shield on.
+            if (!PlayerCar.shieldState && PlayerCar.isReady && !PlayerCar.dying && !PlayerCar.showComplete)
+            {
+                LocalDB.updateShield(-1);
+                PlayerCar.instance.useShield(true);
+            }
+            GameUI.instance.updateShieldCount();
+            Game.instance.resume(true);
+            return;
+        }
+        NorvaDex.Patterns.Facade.Instance.SendNotification(14, 16);
+    }
+}
