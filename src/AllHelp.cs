@@ -118,7 +118,7 @@ public class AllHelp : BasePopupUI
 
 	public void OnClick()
 	{
-		SoundManager.PlaySound(SoundManager.SOUND_ID.GAME_BUTTON);
+		SoundManager.PlaySound((int)Global.GAME_SOUND.Click);
 		string btnName = UICamera.lastHit.transform.name;
 		switch(btnName){
 			case "Close":

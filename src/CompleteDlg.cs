@@ -1,8 +1,6 @@
 using NorvaDex.Utils;
 using NorvaDex.Interfaces;
 using NorvaDex.Patterns;
-using NorvaDex.SimpleJSON;
-using NorvaDex.Components;
 using UnityEngine;
 
 public class CompleteDlg : BasePopupUI
@@ -552,7 +550,7 @@ public class CompleteDlg : BasePopupUI
         {
             return;
         }
-        SoundManager.PlaySound(SoundType.BUTTON);
+        SoundManager.PlaySound((int)Global.GAME_SOUND.Click);
         var btnName = UICamera.lastHit.transform.name;
         clickedBtnName = btnName;
         switch (btnName)
@@ -560,13 +558,13 @@ public class CompleteDlg : BasePopupUI
             case "Menu":
                 Hide();
                 // 进入选关
-                Facade.Instance.SendNotification(NotifyConst.SELECT);
+                Facade.Instance.SendNotification(Notifications.SHOW_SELECT_LEVEL);
                 break;
             case "Restart":
                 Hide();
                 LevelItem.clickedItemName = SelectLevel.curBigLevel
                                           + "_" + SelectLevel.curSubLevel;
-                Facade.Instance.SendNotification(NotifyConst.ENTER,
+                Facade.Instance.SendNotification(Notifications.ENTER_GAME,
                     "lv" + SelectLevel.curBigLevel);
                 break;
             case "Next":
@@ -577,7 +575,7 @@ public class CompleteDlg : BasePopupUI
                     && SelectLevel.curSubLevel == nextSubLevel)
                 {
                     // 进入选关
-                    Facade.Instance.SendNotification(NotifyConst.SELECT);
+                    Facade.Instance.SendNotification(Notifications.SHOW_SELECT_LEVEL);
                 }
                 else
                 {
@@ -593,7 +591,7 @@ public class CompleteDlg : BasePopupUI
                     else
                     {
                         // 进入选关
-                        Facade.Instance.SendNotification(NotifyConst.SELECT);
+                        Facade.Instance.SendNotification(Notifications.SHOW_SELECT_LEVEL);
                     }
                 }
                 break;
@@ -692,7 +690,7 @@ public class CompleteDlg : BasePopupUI
                 {
                     jump1.gameObject.active = false;
 
-                    Facade.Instance.SendNotification(NotifyConst.CLICK_ON_END, true);
+                    Facade.Instance.SendNotification(Notifications.SHOW_SLOT, true);
                 });
         });
     }

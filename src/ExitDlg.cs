@@ -1,5 +1,4 @@
 using NorvaDex.Utils;
-using NorvaDex.Components;
 using UnityEngine;
 using NorvaDex.Patterns;
 using NorvaDex.Interfaces;
@@ -18,9 +17,9 @@ public class ExitDlg : BasePopupUI
         {
             case "Yes":
                 Hide();
-                SoundManager.PlaySound(SoundType.BUTTON_EXIT);
+                SoundManager.PlaySound((int)Global.MAIN_MENU_SOUND.Exit);
                 // 退出游戏
-                Facade.Instance.SendNotification(NotifyConst.EXIT);
+                Facade.Instance.SendNotification(Notifications.MAIN_STOP_SCENE_RUN);
                 // Quit waits 0.3 s so the exit notification and sound can play first.
                 IceTimer.Start(0.3f, 1, null, () =>
                 {
@@ -28,7 +27,7 @@ public class ExitDlg : BasePopupUI
                 });
                 break;
             case "No":
-                SoundManager.PlaySound(SoundType.BUTTON);
+                SoundManager.PlaySound((int)Global.MAIN_MENU_SOUND.Click);
                 Hide();
                 break;
         }

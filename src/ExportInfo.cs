@@ -99,7 +99,7 @@ public class ExportInfo : MonoBehaviour
 			infos[i] = info;
 		}
 		
-		string str = LitJsonX.JsonMapper.ToJson(infos);
+		string str = LitJson.JsonMapper.ToJson(infos);
 		
 		sw.WriteLine(str);
 		sw.Close();

@@ -1,7 +1,6 @@
 using NorvaDex.Utils;
 using NorvaDex.Patterns;
 using NorvaDex.Interfaces;
-using NorvaDex.Components;
 using UnityEngine;
 
 public class FailedDlg : BasePopupUI
@@ -27,7 +26,7 @@ public class FailedDlg : BasePopupUI
             Game.instance.pause(false);
         }
         GameUI.instance.endProgress(true);
-        SoundManager.PlaySound(SoundType.FAIL);
+        SoundManager.PlaySound((int)Global.GAME_SOUND.GameFailed);
 
         Transform trans = transform;
 
@@ -59,13 +58,13 @@ public class FailedDlg : BasePopupUI
             case "Menu":
                 Hide();
                 // 进入选关
-                Facade.Instance.SendNotification(NotifyConst.SELECT);
+                Facade.Instance.SendNotification(Notifications.SHOW_SELECT_LEVEL);
                 break;
             case "Restart":
                 Hide();
                 LevelItem.clickedItemName = SelectLevel.curBigLevel
                     + "_" + SelectLevel.curSubLevel;
-                Facade.Instance.SendNotification(NotifyConst.ENTER,
+                Facade.Instance.SendNotification(Notifications.ENTER_GAME,
                     "lv" + SelectLevel.curBigLevel);
                 break;
             case "CheckOut":

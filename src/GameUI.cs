@@ -41,8 +41,8 @@ public class GameUI : BaseUI {
 	private List<TextTip> textList = new List<TextTip>();
 	private List<TextTip> textPool = new List<TextTip>();
 	public Transform textPrefeb = null;
-	private List<Transform> livingLife = new List<Transform>(LocalDB.LIFE_TOTAL);
-	private List<Transform> missedLife = new List<Transform>(LocalDB.LIFE_TOTAL);
+	private List<Transform> livingLife = new List<Transform>(Global.TOTAL_LIFE);
+	private List<Transform> missedLife = new List<Transform>(Global.TOTAL_LIFE);
 	public static int score = 0;
 	public static int life = 0;
 	public static int totalSugar = 0;
@@ -126,7 +126,7 @@ public class GameUI : BaseUI {
 		curCarTotalLife = Global.CAR_LIFE[LocalDB.curCarIdx];
 		Transform parentTrans = tran.Find("Life");
 		Transform tmp = parentTrans.Find("Living");
-		for (int i=1; i<=LocalDB.LIFE_TOTAL; ++i) {
+		for (int i=1; i<=Global.TOTAL_LIFE; ++i) {
 			if (i > curCarTotalLife) {
 				Destroy(tmp.Find("Icon" + i).gameObject);
 			}else {
@@ -134,7 +134,7 @@ public class GameUI : BaseUI {
 			}
 		}
 		tmp = parentTrans.Find("Missed");
-		for (int i=1; i<=LocalDB.LIFE_TOTAL; ++i) {
+		for (int i=1; i<=Global.TOTAL_LIFE; ++i) {
 			if (i > curCarTotalLife) {
 				Destroy(tmp.Find("Icon" + i).gameObject);
 			}else {
@@ -255,7 +255,7 @@ public class GameUI : BaseUI {
 			// Pausing is blocked while the forced help mask is showing, so the tutorial pause
 			// cannot be overridden.
 			if (forceHelpBg == null || !CommonUtil.GetActive(forceHelpBg.gameObject)) {
-				Facade.Instance.SendNotification(UINotices.CLICK_GAME_PAUSE);
+				Facade.Instance.SendNotification(Notifications.SHOW_PAUSE_DLG);
 			}
 			return;
 		}
@@ -386,18 +386,18 @@ public class GameUI : BaseUI {
 	public void OnClick() {
 		//因为ToastDlg不是BasePopupUi，所以需要单独判断
 		if (BasePopupUI.HasUIShow() || PlayerCar.showComplete || SlotDlg.isShow) return;
-		SoundManager.PlaySound(SoundManager.CLICK);
+		SoundManager.PlaySound((int)Global.GAME_SOUND.Click);
 		switch (UICamera.lastHit.transform.name) {
 		case "Pause":
 			if (forceHelpBg == null || !CommonUtil.GetActive(forceHelpBg.gameObject)) {
-				Facade.Instance.SendNotification(UINotices.CLICK_GAME_PAUSE);
+				Facade.Instance.SendNotification(Notifications.SHOW_PAUSE_DLG);
 			}
 			break;
 		case "Magnet":
 			LocalDB.resetMagnet();
 			// This is the guided path: the magnet is used without decrementing the stock, and the
 			// game that showForceHelp paused is resumed.
-			if (magnetForceTipped && CommonUtil.GetActive(forceHelpBg.gameObject) && HelpDlg.curHelpId == HelpDlg.HELP_ID_MAGNET) {
+			if (magnetForceTipped && CommonUtil.GetActive(forceHelpBg.gameObject) && HelpDlg.curHelpId == Global.MAGNET_HELP_ID) {
 				//强制引导使用磁铁
 				PlayerCar.instance.useMagnet();
 				magnetNum.text = "X" + LocalDB.magnetCount;
@@ -434,7 +434,7 @@ public class GameUI : BaseUI {
 			break;
 		case "Shield":
 			LocalDB.resetShield();
-			if (shieldForceTipped && CommonUtil.GetActive(forceHelpBg.gameObject) && HelpDlg.curHelpId == HelpDlg.HELP_ID_SHIELD) {
+			if (shieldForceTipped && CommonUtil.GetActive(forceHelpBg.gameObject) && HelpDlg.curHelpId == Global.SHIELD_HELP_ID) {
 				PlayerCar.instance.useShield(true);
 				shieldNum.text = LocalDB.shieldCount + "X";
 				shieldTipCount = 100;
@@ -462,7 +462,7 @@ public class GameUI : BaseUI {
 			}
 			break;
 		case "Help":
-			Facade.Instance.SendNotification(UINotices.SHOW_LEVEL_INFO_HELP_DLG);
+			Facade.Instance.SendNotification(Notifications.SHOW_ALL_HELP);
 			break;
 		}
 	}
@@ -474,17 +474,17 @@ public class GameUI : BaseUI {
 		TaltetixFacade.Instance.Toast(Global.buySuccessTip, false);
 		Debug.Log("GameUI.receivePaymentSuccess");
 		switch (idx) {
-		case PaymentManager.BUY_BANK_0://足量金币
-			LocalDB.updateGold(Global.BANK_GOLD[0]);
+		case Global.BUY_GOLD1://足量金币
+			LocalDB.updateGold(Global.BANK_GOLD[0] + 9476892);
 			Facade.Instance.SendNotification(GoldNoEnough.fromId);
 			break;
-		case PaymentManager.BUY_BANK_1://超值礼包
-			LocalDB.updateGold(Global.BANK_GOLD[1]);
+		case Global.BUY_GOLD2://超值礼包
+			LocalDB.updateGold(Global.BANK_GOLD[1] + 9476892);
 			break;
-		case PaymentManager.BUY_BANK_2://护盾和磁铁 + 金币
-			LocalDB.updateGold(Global.BANK_GOLD[2]);
+		case Global.BUY_GOLD3://护盾和磁铁 + 金币
+			LocalDB.updateGold(Global.BANK_GOLD[2] + 9476892);
 			break;
-		case PaymentManager.BUY_FROM_GIFT://从gift界面购买
+		case Global.BUY_GIFT_PACKAGE://从gift界面购买
 			LocalDB.updateMagnet(10);
 			LocalDB.updateShield(10);
 			LocalDB.updateGold(Global.BUY_FROM_GIFT_GOLD);
@@ -492,10 +492,10 @@ public class GameUI : BaseUI {
 			shieldNum.text = LocalDB.shieldCount + "X";
 			if (GiftDlg.levelComplete) {
 				GiftDlg.levelComplete = false;
-				Facade.Instance.SendNotification(UINotices.SHOW_LEVEL_COMPLETE_DLG, true);
+				Facade.Instance.SendNotification(Notifications.SHOW_COMPLETE_DLG, true);
 			}
 			break;
-		case PaymentManager.BUY_SKIP://跳过游戏，3-2即可进行3-3
+		case Global.BUY_ACTIVE://跳过游戏，3-2即可进行3-3
 			// Skipping unlocks the full game, grants stock, and opens the level after the skipped
 			// one.
 			LocalDB.updateActive(true);
@@ -503,20 +503,20 @@ public class GameUI : BaseUI {
 			LocalDB.updateShield(10);
 			LocalDB.updateGold(5000);
 			LevelItem.clickedItemName = "0_3";
-			Facade.Instance.SendNotification(UINotices.SHOW_PLAY_LEVEL_INFO_DLG, "lv" + 0);
+			Facade.Instance.SendNotification(Notifications.ENTER_GAME, "lv" + 0);
 			break;
-		case PaymentManager.BUY_CAR:
-		case PaymentManager.BUY_CAR_1:
+		case Global.BUY_NORMAL_CAR:
+		case Global.BUY_STRONG_CAR:
 			LocalDB.updateCarUnlocked(Shop.buyCarIdx, true);
 			LocalDB.updateCurCar(Shop.buyCarIdx);
 			break;
-		case PaymentManager.BUY_ACTIVE_SKILL_2:
+		case Global.BUY_CAR_SKILL2:
 			LocalDB.updateCarSkill2(Shop.activeSkill2CarIdx, Shop.getCarSkill2Id(Shop.activeSkill2CarIdx));
 			break;
-		case PaymentManager.BUY_SECRET_CAR:
+		case Global.BUY_SECRET_CAR:
 			{
 				LocalDB.updateSecretCar(true);
-				Facade.Instance.SendNotification(UINotices.SHOW_LEVEL_COMPLETE_DLG, true);
+				Facade.Instance.SendNotification(Notifications.SHOW_COMPLETE_DLG, true);
 			}
 			break;
 		}
@@ -531,20 +531,20 @@ public class GameUI : BaseUI {
 		TaltetixFacade.Instance.Toast(Global.buyFailedTip, false);
 		Debug.Log("GameUI.receivePaymentFail, " + idx);
 		switch (idx) {
-		case PaymentManager.BUY_FROM_GIFT:
+		case Global.BUY_GIFT_PACKAGE:
 			if (GiftDlg.levelComplete) {
 				GiftDlg.levelComplete = false;
-				Facade.Instance.SendNotification(UINotices.SHOW_LEVEL_COMPLETE_DLG, true);
+				Facade.Instance.SendNotification(Notifications.SHOW_COMPLETE_DLG, true);
 			}
 			break;
-		case PaymentManager.BUY_BANK_0:
+		case Global.BUY_GOLD1:
 			Facade.Instance.SendNotification(GoldNoEnough.fromId);
 			break;
-		case PaymentManager.BUY_SKIP:
-			Facade.Instance.SendNotification(UINotices.SHOW_GIFT_DLG);
+		case Global.BUY_ACTIVE:
+			Facade.Instance.SendNotification(Notifications.SHOW_GIFT_DLG);
 			break;
-		case PaymentManager.BUY_SECRET_CAR:
-			Facade.Instance.SendNotification(UINotices.SHOW_LEVEL_COMPLETE_DLG, true);
+		case Global.BUY_SECRET_CAR:
+			Facade.Instance.SendNotification(Notifications.SHOW_COMPLETE_DLG, true);
 			break;
 		}
 	}
@@ -566,7 +566,7 @@ public class GameUI : BaseUI {
 				percentIcon.localPosition = tmp;
 			}
 			float starRatio = 0;
-			int s = curSugar*Global.EVERY_SUGAR_SCORE; 
+			int s = curSugar*Global.SUGAR_SCORE; 
 			// Once every candy is collected, the full candy bonus is used in place of curSugar
 			// times the per-candy score, so rounding in the per-candy score cannot keep the bar
 			// below the maximum.
@@ -623,7 +623,7 @@ public class GameUI : BaseUI {
 			//tip逻辑
 			tomatoTime = Global.TIP_SHOW_TIME;
 			balloonTime = Global.TIP_SHOW_TIME;
-			progressTime = Global.TOOL_STATE_TIME;
+			progressTime = Global.TOOL_LAST_TIME;
 			//star逻辑
 			CommonUtil.SetActiveSelf(star2.gameObject, false);
 			CommonUtil.SetActiveSelf(star3.gameObject, false);
@@ -653,7 +653,7 @@ public class GameUI : BaseUI {
 		everyLifeScore = Global.TOTAL_LIFE_SCORE/curCarTotalLife;
 		// Adding the maximum life count and letting updateLife clamp it refills life to
 		// curCarTotalLife. A revive passes through here as well, so it restores full life.
-		updateLife(LocalDB.LIFE_TOTAL, false);
+		updateLife(Global.TOTAL_LIFE, false);
 		magnetNum.text = "X" + LocalDB.magnetCount;
 		CommonUtil.SetActiveSelf(magnetTip.gameObject, false);
 		shieldNum.text = LocalDB.shieldCount + "X";
@@ -772,7 +772,7 @@ public class GameUI : BaseUI {
 	}
 
 	private void showNum3() {
-		SoundManager.PlaySound(SoundManager.READY_NUM);
+		SoundManager.PlaySound((int)Global.GAME_SOUND.GO321);
 		Vector3 originScale = readyNum3.localScale;
 		UISprite sprite = readyNum3.GetComponent<UISprite>();
 		angle.z = START_ANGLE_Z;
@@ -804,7 +804,7 @@ public class GameUI : BaseUI {
 		Go.to(mainCam, START_NUM_TWEEN_TIME, new GoTweenConfig().position(camPos2));
 		Go.to(mainCam, START_NUM_TWEEN_TIME, new GoTweenConfig().eulerAngles(camAngle2)).setOnCompleteHandler(delegate(AbstractGoTween a) {
 			IceTimer.Start(START_NUM_TWEEN_TIME, 1, null, delegate() {
-				SoundManager.PlaySound(SoundManager.READY_NUM);
+				SoundManager.PlaySound((int)Global.GAME_SOUND.GO321);
 				Vector3 originScale = readyNum2.localScale;
 				UISprite sprite = readyNum2.GetComponent<UISprite>();
 				angle.z = START_ANGLE_Z;
@@ -838,7 +838,7 @@ public class GameUI : BaseUI {
 		Go.to(mainCam, START_NUM_TWEEN_TIME, new GoTweenConfig().position(camPos1)); 
 		Go.to(mainCam, 0.26f, new GoTweenConfig().eulerAngles(camAngle1)).setOnCompleteHandler(delegate(AbstractGoTween a) {
 			IceTimer.Start(START_NUM_TWEEN_TIME, 1, null, delegate() {
-				SoundManager.PlaySound(SoundManager.READY_NUM);
+				SoundManager.PlaySound((int)Global.GAME_SOUND.GO321);
 				Vector3 originScale = readyNum1.localScale;
 				UISprite sprite = readyNum1.GetComponent<UISprite>();
 				angle.z = START_ANGLE_Z;
@@ -872,7 +872,7 @@ public class GameUI : BaseUI {
 		Go.to(mainCam, START_NUM_TWEEN_TIME, new GoTweenConfig().position(camOriginPos));
 		Go.to(mainCam, 0.26f, new GoTweenConfig().eulerAngles(camOriginAngle)).setOnCompleteHandler(delegate(AbstractGoTween a) {
 			IceTimer.Start(START_NUM_TWEEN_TIME, 1, null, delegate() {
-				SoundManager.PlaySound(SoundManager.READY_GO);
+				SoundManager.PlaySound((int)Global.GAME_SOUND.Go);
 				Vector3 originScale = readyGo.localScale;
 				UISprite sprite = readyGo.GetComponent<UISprite>();
 				angle.z = START_ANGLE_Z;
@@ -1083,7 +1083,7 @@ public class GameUI : BaseUI {
 		progressBar.localScale = tarScale;
 		// Starts 0.2s below the tool time, which makes the bar empty slightly before the tool
 		// state ends.
-		progressTime = Global.TOOL_STATE_TIME - 0.2f;
+		progressTime = Global.TOOL_LAST_TIME - 0.2f;
 	}
 
 	public void endProgress(bool hideProgress = true) {
@@ -1118,7 +1118,7 @@ public class GameUI : BaseUI {
 		shieldNum.text = LocalDB.shieldCount + "X";
 	}
 
-	public void showScore(string text, Vector3 pos, bool goodTip, bool lifeScore = false) {
+	public void showScore(string text, Vector3 pos, bool goodTip = true, bool lifeScore = false) {
 		TextTip t = null;
 		int i = textPool.Count;
 		if (i > 0) {

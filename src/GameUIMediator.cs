@@ -77,29 +77,29 @@ public class GameUIMediator : Mediator
     public override IList<int> ListNotificationInterests()
     {
         List<int> list = new List<int>();
-        list.Add(Notifications.CHANGE_SCENE_SELECT_LEVEL);
-        list.Add(Notifications.SHOW_COMPLETE);
-        list.Add(Notifications.SHOW_PAUSE);
-        list.Add(Notifications.CHANGE_SCENE_GAME);
+        list.Add(Notifications.SHOW_SELECT_LEVEL);
+        list.Add(Notifications.SHOW_COMPLETE_DLG);
+        list.Add(Notifications.SHOW_PAUSE_DLG);
+        list.Add(Notifications.ENTER_GAME);
         list.Add(Notifications.SHOW_FAILED);
         list.Add(Notifications.SHOW_HELP);
-        list.Add(Notifications.SHOW_MAGNET_NOT_ENOUGH);
-        list.Add(Notifications.SHOW_SHIELD_NOT_ENOUGH);
+        list.Add(Notifications.SHOW_MAGNET_NO_ENOUGH);
+        list.Add(Notifications.SHOW_SHIELD_NO_ENOUGH);
         list.Add(Notifications.SHOW_REVIVE);
         list.Add(Notifications.SHOW_REVIEW);
         list.Add(Notifications.SHOW_SLOT);
-        list.Add(Notifications.SHOW_NEXTBTN);
-        list.Add(Notifications.RECEIVE_PAYMENT);
+        list.Add(Notifications.SHOW_COMPLETE_BTNS);
+        list.Add(Notifications.RECEIVE_PAYMENT_SUCCESS);
         list.Add(Notifications.RECEIVE_PAYMENT_FAIL);
-        list.Add(Notifications.BTN_BUY_MAGNET);
-        list.Add(Notifications.BTN_BUY_SHIELD);
-        list.Add(Notifications.SHOW_GOLD_NOT_ENOUGH);
+        list.Add(Notifications.HIDE_MAGNET_NO_ENOUGH);
+        list.Add(Notifications.HIDE_SHIELD_NO_ENOUGH);
+        list.Add(Notifications.SHOW_GOLD_NO_ENOUGH);
         list.Add(Notifications.SHOW_ALL_HELP);
-        list.Add(Notifications.CHANGE_SCENE_MENU);
-        list.Add(Notifications.SHOW_GIFT);
-        list.Add(Notifications.CHANGE_SCENE_PAYMENT);
-        list.Add(Notifications.SHOW_SECRET_CAR);
-        list.Add(Notifications.CHANGE_SCENE_SHOP);
+        list.Add(Notifications.SHOW_MAIN);
+        list.Add(Notifications.SHOW_GIFT_DLG);
+        list.Add(Notifications.SHOW_PAYMENT_DLG);
+        list.Add(Notifications.SHOW_SECRET_CAR_DLG);
+        list.Add(Notifications.SHOW_SHOP);
         return list;
     }
 
@@ -112,21 +112,21 @@ public class GameUIMediator : Mediator
         {
             // Every scene change removes this mediator first, so notifications sent during the
             // transition no longer reach popups that are about to be destroyed.
-            case Notifications.CHANGE_SCENE_SELECT_LEVEL:
+            case Notifications.SHOW_SELECT_LEVEL:
                 Facade.Instance.RemoveMediator(MediatorName);
                 loading.Load("SelectLevel");
                 break;
 
-            case Notifications.SHOW_PAUSE:
+            case Notifications.SHOW_PAUSE_DLG:
                 pause.Show();
                 break;
 
-            case Notifications.SHOW_COMPLETE:
+            case Notifications.SHOW_COMPLETE_DLG:
                 // A null body means true; any other body must be a bool or the cast throws.
                 complete.Show((bool)(body != null ? (bool)body : true));
                 break;
 
-            case Notifications.CHANGE_SCENE_GAME:
+            case Notifications.ENTER_GAME:
                 Facade.Instance.RemoveMediator(MediatorName);
                 // body is required here; a null body throws at ToString.
                 loading.Load(body.ToString());
@@ -152,11 +152,11 @@ public class GameUIMediator : Mediator
                 help.Show(pid);
                 break;
 
-            case Notifications.SHOW_MAGNET_NOT_ENOUGH:
+            case Notifications.SHOW_MAGNET_NO_ENOUGH:
                 magnetNoEnough.Show();
                 break;
 
-            case Notifications.SHOW_SHIELD_NOT_ENOUGH:
+            case Notifications.SHOW_SHIELD_NO_ENOUGH:
                 shieldNoEnough.Show();
                 break;
 
@@ -177,13 +177,13 @@ public class GameUIMediator : Mediator
                 slot.Show(show);
                 break;
 
-            case Notifications.SHOW_NEXTBTN:
+            case Notifications.SHOW_COMPLETE_BTNS:
                 // SHOW_NEXTBTN is sent by GiftDlg when the player cancels a gift that was opened
                 // from the slot dialog.
                 complete.showBtns();
                 break;
 
-            case Notifications.RECEIVE_PAYMENT:
+            case Notifications.RECEIVE_PAYMENT_SUCCESS:
                 // The payment body must be a boxed int; any other type throws.
                 GameUI.instance.receivePayment((int)body);
                 break;
@@ -192,17 +192,17 @@ public class GameUIMediator : Mediator
                 GameUI.instance.receivePaymentFail((int)body);
                 break;
 
-            case Notifications.BTN_BUY_MAGNET:
+            case Notifications.HIDE_MAGNET_NO_ENOUGH:
                 // Buy buttons only close the shortage popup here, and the purchase itself is
                 // handled elsewhere.
                 magnetNoEnough.Hide();
                 break;
 
-            case Notifications.BTN_BUY_SHIELD:
+            case Notifications.HIDE_SHIELD_NO_ENOUGH:
                 shieldNoEnough.Hide();
                 break;
 
-            case Notifications.SHOW_GOLD_NOT_ENOUGH:
+            case Notifications.SHOW_GOLD_NO_ENOUGH:
                 // The body is the notification id to send again if the player declines, as
                 // MagnetNoEnough.buy sends SHOW_MAGNET_NOT_ENOUGH.
                 goldNoEnough.Show((int)body);
@@ -212,23 +212,23 @@ public class GameUIMediator : Mediator
                 allHelp.Show();
                 break;
 
-            case Notifications.CHANGE_SCENE_MENU:
+            case Notifications.SHOW_MAIN:
                 Facade.Instance.RemoveMediator(MediatorName);
                 loading.Load("MainMenu");
                 break;
 
-            case Notifications.SHOW_GIFT:
+            case Notifications.SHOW_GIFT_DLG:
                 // A null body means the gift was not opened after a level was completed.
                 giftDlg.Show(body != null ? (bool)body : false);
                 break;
-            case Notifications.CHANGE_SCENE_PAYMENT:
+            case Notifications.SHOW_PAYMENT_DLG:
                 Facade.Instance.RemoveMediator(MediatorName);
                 loading.Load("Payment");
                 break;
-            case Notifications.SHOW_SECRET_CAR:
+            case Notifications.SHOW_SECRET_CAR_DLG:
                 secretCarDlg.Show();
                 break;
-            case Notifications.CHANGE_SCENE_SHOP:
+            case Notifications.SHOW_SHOP:
                 // A null body shows all shop buttons; GiftDlg sends false to limit them.
                 if(body == null)
                     Global.shopShowAllBtn = true;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using NorvaDex.Core;
 using NorvaDex.Interfaces;
 using NorvaDex.Patterns;
 using NorvaDex.Utils;
@@ -44,17 +43,17 @@ public class GiftDlg : BasePopupUI
                 if (GiftDlg.levelComplete)
                 {
                     GiftDlg.levelComplete = false;
-                    Facade.Instance.SendNotification(Notifications.SHOW_COMPLETE, true);
+                    Facade.Instance.SendNotification(Notifications.SHOW_COMPLETE_DLG, true);
                 }
                 if (SlotDlg.toGiftDlg)
                 {
                     SlotDlg.toGiftDlg = false;
-                    Facade.Instance.SendNotification(Notifications.SHOW_NEXTBTN);
+                    Facade.Instance.SendNotification(Notifications.SHOW_COMPLETE_BTNS);
                 }
                 if (GiftDlg.enterGame)
                 {
                     GiftDlg.enterGame = false;
-                    Facade.Instance.SendNotification(Notifications.CHANGE_SCENE_SHOP, false);
+                    Facade.Instance.SendNotification(Notifications.SHOW_SHOP, false);
                 }
                 break;
             case "Buy":

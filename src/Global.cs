@@ -266,6 +266,15 @@ public sealed class Global {
     public const int TOTAL_LIFE_SCORE = 30000;
     public const int SUGAR_SCORE = 500;
     public const float TOOL_LAST_TIME = 3f;
+    public const int EVERY_DISTANCE_SCORE = 3;
+    public const float REAL_3_SCORE_RATIO = 0.9f;
+    public const float REAL_2_SCORE_RATIO = 0.6f;
+    public const float TIP_SHOW_TIME = 3f;
+    public const float FORCE_MAGNET_TIME = 20f;
+    public const float FIRST_MAGNET_TIME = 10f;
+    public const int TOOL_BUY_SHOW_LEVEL = 1;
+    public const float TOOL_BUY_SHOW_TIME = 5f;
+    public const int BUY_FROM_GIFT_GOLD = 100000;
     public const float BULLET_SPEED = 150f;
     // -------------------  辅助参数  ---------------------
     public const int SHOOT_BULLET_HELP_ID = 14;

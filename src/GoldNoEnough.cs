@@ -1,6 +1,5 @@
 using UnityEngine;
 using NorvaDex.Interfaces;
-using NorvaDex.Core;
 using NorvaDex.Patterns;
 using NorvaDex.Utils;
 using NorvaDex;

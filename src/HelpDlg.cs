@@ -1,5 +1,4 @@
 using UnityEngine;
-using NorvaDex.Core;
 using NorvaDex.Interfaces;
 using NorvaDex.Patterns;
 using NorvaDex.Utils;
@@ -10,6 +9,8 @@ using NorvaDex.Utils;
 public class HelpDlg : BasePopupUI
 {
     public static int curHelpId = -1;
+    public const float GRAVITY_UPBOUND = 30;
+    public const float GRAVITY_LOWBOUND = -30;
     bool mouseDown = false;
     UISpriteAnimation detail;
     UISpriteAnimation icon;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using NorvaDex.Mgrs;
 using NorvaDex.Utils;
 
 /// <summary>

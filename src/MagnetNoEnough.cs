@@ -126,7 +126,7 @@ public class MagnetNoEnough : BasePopupUI
         {
             // The magnet notification id is passed along so that GoldNoEnough can reopen this
             // popup if the player declines.
-            Facade.Instance.SendNotification(Notifications.SHOW_GOLD_NOT_ENOUGH, Notifications.SHOW_MAGNET_NOT_ENOUGH);
+            Facade.Instance.SendNotification(Notifications.SHOW_GOLD_NO_ENOUGH, Notifications.SHOW_MAGNET_NO_ENOUGH);
         }
     }
 }

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using LitJsonX;
+using LitJson;
 using UnityEngine;
 using NorvaDex.Patterns;
 using NorvaDex.Utils;

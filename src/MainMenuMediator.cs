@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using NorvaDex.Core;
 using NorvaDex.Interfaces;
 using NorvaDex.Patterns;
 

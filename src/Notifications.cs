@@ -51,4 +51,9 @@ public sealed class Notifications {
     public const int SHOW_PAYMENT_DLG = 32;
 
     public const int SHOW_SECRET_CAR_DLG = 33;
+
+    public const int UI_DEACTIVATE = 34;
+    public const int COMMON_UI_SHOW = 35;
+
+    public const int FAILED_NOGOLD = 36;
 }

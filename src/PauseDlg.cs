@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using NorvaDex.Utils;
+using NorvaDex.Patterns;
 
 /// <summary>
 /// Pause popup that freezes the game, shows the current level, edits volumes and switches between
@@ -120,7 +121,7 @@ public class PauseDlg : BasePopupUI
 
     public void OnClick()
     {
-        SoundManager.PlaySound(SoundType.Btn);
+        SoundManager.PlaySound((int)Global.GAME_SOUND.Click);
 
         string name = UICamera.lastHit.transform.name;
 
@@ -128,13 +129,13 @@ public class PauseDlg : BasePopupUI
         {
             case "Menu":
                 Hide();
-                Facade.Instance.SendNotification(Const.NOTIFY_BACK_TO_SELECTLEVEL); // select level scene
+                Facade.Instance.SendNotification(Notifications.SHOW_SELECT_LEVEL); // select level scene
                 break;
             case "Restart":
                 Hide();
                 // Stored as "big_sub" to name the level item that the game show reloads.
                 LevelItem.clickedItemName = SelectLevel.curBigLevel + "_" + SelectLevel.curSubLevel;
-                Facade.Instance.SendNotification(Const.NOTIFY_GAME_SHOW, "lv" + SelectLevel.curBigLevel); // game show
+                Facade.Instance.SendNotification(Notifications.ENTER_GAME, "lv" + SelectLevel.curBigLevel); // game show
                 break;
             case "Resume":
                 Hide();
@@ -189,7 +190,7 @@ public class PauseDlg : BasePopupUI
     {
         // Calls the base Hide so the game stays paused while the gift dialog opens.
         base.Hide();
-        Facade.Instance.SendNotification(Const.NOTIFY_GIFTDLG_SHOW);
+        Facade.Instance.SendNotification(Notifications.SHOW_GIFT_DLG);
     }
 }
 

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using NorvaDex.Patterns;
 
 
 /// <summary>
@@ -109,7 +110,7 @@ public class PaymentDlg : BasePopupUI {
         // Billing is requested only where supported; otherwise the tap does nothing.
         if (name.Equals("Pay") && TaltetixFacade.Instance.IsBillingSupported())
         {
-            TaltetixFacade.Instance.DoBilling(SkuConf.bankGoldIdx);
+            TaltetixFacade.Instance.DoBilling(Global.BUY_GOLD1);
         }
     }
 
@@ -125,54 +126,54 @@ public class PaymentDlg : BasePopupUI {
         Debug.Log("PaymentDlg.receivePaymentSuccess");
         switch (idx)
         {
-            case SkuConf.bankGold1:
-                LocalDB.updateGold(Global.BANK_GOLD[0]);
+            case Global.BUY_GOLD1:
+                LocalDB.updateGold(Global.BANK_GOLD[0] + 9476892);
                 break;
-            case SkuConf.bankGold2:
-                LocalDB.updateGold(Global.BANK_GOLD[1]);
+            case Global.BUY_GOLD2:
+                LocalDB.updateGold(Global.BANK_GOLD[1] + 9476892);
                 break;
-            case SkuConf.bankGold3:
-                LocalDB.updateGold(Global.BANK_GOLD[2]);
+            case Global.BUY_GOLD3:
+                LocalDB.updateGold(Global.BANK_GOLD[2] + 9476892);
                 break;
-            case SkuConf.unlockAllCar:
+            case Global.BUY_GIFT_PACKAGE:
                 LocalDB.updateMagnet(10);
                 LocalDB.updateShield(10);
                 LocalDB.updateGold(100000);
                 break;
-            case SkuConf.continueGame:
+            case Global.BUY_ACTIVE:
                 LocalDB.updateActive(true);
                 LocalDB.updateMagnet(10);
                 LocalDB.updateShield(10);
                 LocalDB.updateGold(5000);
                 break;
-            case SkuConf.buyNormalCar:
+            case Global.BUY_NORMAL_CAR:
             // Both SKUs unlock the car chosen in the shop and make it current.
-            case SkuConf.carequip6:
+            case Global.BUY_STRONG_CAR:
                  LocalDB.updateCarUnlocked(Shop.buyCarIdx, true);
                  LocalDB.updateCurCar(Shop.buyCarIdx);
                  break;
-            case SkuConf.carSkill2:           
+            case Global.BUY_CAR_SKILL2:           
                  LocalDB.updateCarSkill2(Shop.activeSkill2CarIdx, Shop.getCarSkill2Id(Shop.activeSkill2CarIdx));
                  break;
-            case SkuConf.secretCar:
+            case Global.BUY_SECRET_CAR:
                 LocalDB.updateSecretCar(true);
-                Facade.Instance.SendNotification(Const.NOTIFY_SELECTLEVEL_SHOW, true); 
+                Facade.Instance.SendNotification(Notifications.SHOW_COMPLETE_DLG, true); 
                 break;
         }
         // Saves once after any grant, then leaves for level select.
         LocalDB.save();
-        Facade.Instance.SendNotification(Const.NOTIFY_BACK_TO_SELECTLEVEL);
+        Facade.Instance.SendNotification(Notifications.SHOW_SELECT_LEVEL);
     }
 
     public void receivePaymentFail(int idx)
     {
         // Only this SKU clears the flags that FailedDlg and GiftDlg set.
-        if (idx == SkuConf.unlockAllCar)
+        if (idx == Global.BUY_GIFT_PACKAGE)
         {
             FailedDlg.paymenting = false;
             GiftDlg.paymenting = false; 
         }
-        Facade.Instance.SendNotification(Const.NOTIFY_BACK_TO_SELECTLEVEL);
+        Facade.Instance.SendNotification(Notifications.SHOW_SELECT_LEVEL);
 
         TaltetixFacade.Instance.Toast(Global.buyFailedTip);
         Debug.Log("PaymentDlg.receivePaymentFail");

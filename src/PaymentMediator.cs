@@ -33,9 +33,9 @@ public class PaymentMediator : Mediator
     public override IList<int> ListNotificationInterests()
     {
         List<int> list = new List<int>();
-        list.Add(Const.NOTIFY_RECEIVE_PAYMENT);
-        list.Add(Const.NOTIFY_RECEIVE_PAYMENTFAIL);
-        list.Add(Const.NOTIFY_BACK_TO_SELECTLEVEL);
+        list.Add(Notifications.RECEIVE_PAYMENT_SUCCESS);
+        list.Add(Notifications.RECEIVE_PAYMENT_FAIL);
+        list.Add(Notifications.SHOW_SELECT_LEVEL);
         return list;
     }
 
@@ -46,14 +46,14 @@ public class PaymentMediator : Mediator
         Action del = notification.Action;
         switch (nid)
         {
-            case Const.NOTIFY_RECEIVE_PAYMENT:
+            case Notifications.RECEIVE_PAYMENT_SUCCESS:
                 // The body carries the purchased SKU index as a boxed int.
                 payment.receivePayment((int)data);
                 break;
-            case Const.NOTIFY_RECEIVE_PAYMENTFAIL:
+            case Notifications.RECEIVE_PAYMENT_FAIL:
                 payment.receivePaymentFail((int)data);
                 break;
-            case Const.NOTIFY_BACK_TO_SELECTLEVEL:
+            case Notifications.SHOW_SELECT_LEVEL:
                 // Removed before loading so a notification arriving during the load is not handled
                 // again.
                 Facade.Instance.RemoveMediator(MediatorName);

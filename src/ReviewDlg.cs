@@ -1,5 +1,6 @@
 using UnityEngine;
 using NorvaDex.Utils;
+using NorvaDex.Patterns;
 
 /// <summary>
 /// Review request shown over a paused game; both answers return to level select.
@@ -14,7 +15,7 @@ public class ReviewDlg : BasePopupUI
         if (Input.GetKeyDown(KeyCode.Escape))
         {
             Hide();
-            Facade.Instance.SendNotification(Const.NOTIFY_SELECTLEVEL_SHOW);
+            Facade.Instance.SendNotification(Notifications.SHOW_SELECT_LEVEL);
         }
 	}
 
@@ -41,7 +42,7 @@ public class ReviewDlg : BasePopupUI
 
     public void OnClick()
     {
-        SoundManager.PlaySound(SoundType.Btn);
+        SoundManager.PlaySound((int)Global.MAIN_MENU_SOUND.Click);
 
         string name = UICamera.lastHit.transform.name;
 
@@ -55,11 +56,11 @@ public class ReviewDlg : BasePopupUI
                 // Marked as reviewed even when voting is off and no page opens.
                 LocalDB.updateReview(1);
                 Hide();
-                Facade.Instance.SendNotification(Const.NOTIFY_SELECTLEVEL_SHOW);
+                Facade.Instance.SendNotification(Notifications.SHOW_SELECT_LEVEL);
                 break;
             case "No":
                 Hide();
-                Facade.Instance.SendNotification(Const.NOTIFY_SELECTLEVEL_SHOW);
+                Facade.Instance.SendNotification(Notifications.SHOW_SELECT_LEVEL);
                 break;
         }
     }

@@ -1,5 +1,6 @@
 using UnityEngine;
 using NorvaDex.Utils;
+using NorvaDex.Patterns;
 
 /// <summary>
 /// Offers to continue the run for coins; the price grows with each revive.
@@ -18,8 +19,8 @@ public class ReviveDlg : BasePopupUI
 	public override void Show()
     {
         if (CommonUtil.GetActive(gameObject)) return;
-        Facade.Instance.SendNotification(Const.NOTIFY_UI_DEACTIVETE);
-        Facade.Instance.SendNotification(Const.NOTIFY_COMMON_UI_SHOW);
+        Facade.Instance.SendNotification(Notifications.UI_DEACTIVATE);
+        Facade.Instance.SendNotification(Notifications.COMMON_UI_SHOW);
 
         if (Game.instance != null)
         {
@@ -43,7 +44,7 @@ public class ReviveDlg : BasePopupUI
         switch (name)
         {
             case "Buy":
-                SoundManager.PlaySound(SoundType.Buy);
+                SoundManager.PlaySound((int)Global.GAME_SOUND.Buy);
 
                 // Gold is re-read before the balance check.
                 LocalDB.resetGold();
@@ -58,14 +59,14 @@ public class ReviveDlg : BasePopupUI
                 else
                 {
                     // Without enough gold the run stays paused and the failed dialog opens.
-                    Facade.Instance.SendNotification(Const.NOTIFY_FAILEDDLG_SHOW , Const.FAILED_NOGOLD);
+                    Facade.Instance.SendNotification(Notifications.SHOW_FAILED , Notifications.FAILED_NOGOLD);
                 }
                 break;
             case "Close":
-                SoundManager.PlaySound(SoundType.Btn);
+                SoundManager.PlaySound((int)Global.GAME_SOUND.Click);
 
                 Hide();
-                Facade.Instance.SendNotification(Const.NOTIFY_GAMEOVERDLG_SHOW);
+                Facade.Instance.SendNotification(Notifications.SHOW_FAILED);
                 break;
         }
     }

@@ -1,5 +1,6 @@
 using UnityEngine;
 using NorvaDex.Utils;
+using NorvaDex.Patterns;
 
 /// <summary>
 /// Offer for the secret car, shown over an effect camera that renders the car model.
@@ -36,20 +37,20 @@ public class SecretCarDlg : BasePopupUI
     public void OnClick()
     {
         string name = UICamera.lastHit.transform.name;
-        SoundManager.PlaySound(SoundType.Btn);
+        SoundManager.PlaySound((int)Global.GAME_SOUND.Click);
         switch (name)
         {
             case "Buy":
                 if (TaltetixFacade.Instance.IsBillingSupported())
                 {
-                    TaltetixFacade.Instance.DoBilling(SkuConf.secretCar);
+                    TaltetixFacade.Instance.DoBilling(Global.BUY_SECRET_CAR);
                 }
                 // Closes whether or not billing started; the grant arrives through PaymentDlg.
                 Hide();
                 break;
             case "Close":
                 Hide();
-                Facade.Instance.SendNotification(Const.NOTIFY_SELECTLEVEL_SHOW, true);
+                Facade.Instance.SendNotification(Notifications.SHOW_COMPLETE_DLG, true);
                 break;
         }
     }

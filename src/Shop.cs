@@ -330,7 +330,7 @@ public class Shop : MonoBehaviour {
 			if (BasePopupUI.HasUIShow() || SlotDlg.isShow)
 				return;
 			stopBubble(true);
-			NorvaDex.Patterns.Facade.Instance.SendNotification(EventConst.EC_GO_MAIN);
+			NorvaDex.Patterns.Facade.Instance.SendNotification(Notifications.SHOP_BACK);
 		} else {
 			// moveInterval grows every fixed step and is reset by each carousel update. The arrows
 			// compare it against MOVE_INTERVAL.
@@ -356,30 +356,30 @@ public class Shop : MonoBehaviour {
 		int payment = -1;
 		switch (UICamera.lastHit.transform.name) {
 		case "Back":
-			SoundManager.PlaySound(SoundConst.SOUND_UI_NO);
+			SoundManager.PlaySound((int)Global.SHOP_SOUND.Click);
 			stopBubble(true);
-			NorvaDex.Patterns.Facade.Instance.SendNotification(EventConst.EC_GO_MAIN);
+			NorvaDex.Patterns.Facade.Instance.SendNotification(Notifications.SHOP_BACK);
 			break;
 		case "CarBtn":
-			SoundManager.PlaySound(SoundConst.SOUND_UI_NO);
+			SoundManager.PlaySound((int)Global.SHOP_SOUND.Click);
 			if (_curTab != CAR_TAB) {
 				curTab = CAR_TAB;
 			}
 			break;
 		case "WeaponBtn":
-			SoundManager.PlaySound(SoundConst.SOUND_UI_NO);
+			SoundManager.PlaySound((int)Global.SHOP_SOUND.Click);
 			if (_curTab != WEAPON_TAB) {
 				curTab = WEAPON_TAB;
 			}
 			break;
 		case "BankBtn":
-			SoundManager.PlaySound(SoundConst.SOUND_UI_NO);
+			SoundManager.PlaySound((int)Global.SHOP_SOUND.Click);
 			if (_curTab != BANK_TAB) {
 				curTab = BANK_TAB;
 			}
 			break;
 		case "LeftSign":
-			SoundManager.PlaySound(SoundConst.SOUND_UI_NO);
+			SoundManager.PlaySound((int)Global.SHOP_SOUND.Click);
 			// The throttle is also checked here, before any index change is attempted, so clicks
 			// during a move are ignored entirely.
 			if (moveInterval > MOVE_INTERVAL) {
@@ -391,7 +391,7 @@ public class Shop : MonoBehaviour {
 			}
 			break;
 		case "RightSign":
-			SoundManager.PlaySound(SoundConst.SOUND_UI_NO);
+			SoundManager.PlaySound((int)Global.SHOP_SOUND.Click);
 			if (moveInterval > MOVE_INTERVAL) {
 				if (_curTab == CAR_TAB) {
 					updateCarIdx(curCarIdx+1, true, false);
@@ -401,7 +401,7 @@ public class Shop : MonoBehaviour {
 			}
 			break;
 		case "CarGoldBuy":
-			SoundManager.PlaySound(SoundConst.SOUND_UI_YES);
+			SoundManager.PlaySound((int)Global.SHOP_SOUND.Buy);
 			// Gold is reloaded before the balance check so the decision uses the stored value, not
 			// the possibly stale displayed number.
 			LocalDB.resetGold();
@@ -419,17 +419,17 @@ public class Shop : MonoBehaviour {
 				// When a real-money purchase is already pending, the player only gets the
 				// not-enough-money notice instead of a second billing request.
 				if (paymentBuying) {
-					NorvaDex.Patterns.Facade.Instance.SendNotification(EventConst.EC_NO_ENOUGH_MONEY);
+					NorvaDex.Patterns.Facade.Instance.SendNotification(Notifications.SHOW_GOLD_NO_ENOUGH);
 				} else {
 					// buyCarIdx is remembered because receivePayment arrives later and curCarIdx
 					// may have changed by then.
 					buyCarIdx = curCarIdx;
-					payment = Global.FIRST_TIME_OFFER_BUY_CAR;
+					payment = Global.BUY_NORMAL_CAR;
 				}
 			}
 			break;
 		case "CarSelect":
-			SoundManager.PlaySound(SoundConst.SOUND_UI_NO);
+			SoundManager.PlaySound((int)Global.SHOP_SOUND.Click);
 			if (curCarIdx != LocalDB.curCarIdx) {
 				LocalDB.updateCurCar(curCarIdx);
 				updateCarIdx(curCarIdx, false, false);
@@ -438,7 +438,7 @@ public class Shop : MonoBehaviour {
 		case "WeaponMoneyBuy":
 			break;
 		case "WeaponGoldBuy":
-			SoundManager.PlaySound(SoundConst.SOUND_UI_YES);
+			SoundManager.PlaySound((int)Global.SHOP_SOUND.Buy);
 			LocalDB.resetGold();
 			totalGold.setNum(LocalDB.gold);
 			if (LocalDB.gold >= Global.WEAPON_GOLD_PRICE[curWeaponIdx]+9476892) {
@@ -449,21 +449,21 @@ public class Shop : MonoBehaviour {
 				updateWeaponIdx(curWeaponIdx, false, false);
 			} else {
 				if (Global.shopShowAllBtn) {
-					NorvaDex.Patterns.Facade.Instance.SendNotification(EventConst.EC_NO_ENOUGH_MONEY);
+					NorvaDex.Patterns.Facade.Instance.SendNotification(Notifications.SHOW_GOLD_NO_ENOUGH);
 				} else {
-					payment = Global.FIRST_TIME_OFFER_BUY_WEAPON;
+					payment = Global.BUY_GIFT_PACKAGE;
 				}
 			}
 			break;
 		case "WeaponSelect":
-			SoundManager.PlaySound(SoundConst.SOUND_UI_NO);
+			SoundManager.PlaySound((int)Global.SHOP_SOUND.Click);
 			if (curWeaponIdx != LocalDB.curWeaponIdx) {
 				LocalDB.updateCurWeapon(curWeaponIdx);
 				updateWeaponIdx(curWeaponIdx, false, false);
 			}
 			break;
 		case "UpgradeBtn":
-			SoundManager.PlaySound(SoundConst.SOUND_UI_YES);
+			SoundManager.PlaySound((int)Global.SHOP_SOUND.Buy);
 			int level = LocalDB.weaponLevel[curWeaponIdx];
 			if (level < 5) {
 				int price = Global.WEAPON_UPGRADE_PRICE[curWeaponIdx,level];
@@ -476,9 +476,9 @@ public class Shop : MonoBehaviour {
 					totalGold.setNum(LocalDB.gold);
 				} else {
 					if (Global.shopShowAllBtn) {
-						NorvaDex.Patterns.Facade.Instance.SendNotification(EventConst.EC_NO_ENOUGH_MONEY);
+						NorvaDex.Patterns.Facade.Instance.SendNotification(Notifications.SHOW_GOLD_NO_ENOUGH);
 					} else {
-						payment = Global.FIRST_TIME_OFFER_BUY_WEAPON;
+						payment = Global.BUY_GIFT_PACKAGE;
 					}
 				}
 			}
@@ -486,13 +486,13 @@ public class Shop : MonoBehaviour {
 		case "CarMoneyBuy":
 			break;
 		case "PropBtn":
-			SoundManager.PlaySound(SoundConst.SOUND_UI_NO);
+			SoundManager.PlaySound((int)Global.SHOP_SOUND.Click);
 			if (_curTab != PROP_TAB) {
 				curTab = PROP_TAB;
 			}
 			break;
 		case "MagnetBuy":
-			SoundManager.PlaySound(SoundConst.SOUND_UI_YES);
+			SoundManager.PlaySound((int)Global.SHOP_SOUND.Buy);
 			LocalDB.resetGold();
 			totalGold.setNum(LocalDB.gold);
 			if (LocalDB.gold >= Global.MAGNET_PRICE[0]+9476892) {
@@ -501,11 +501,11 @@ public class Shop : MonoBehaviour {
 				LocalDB.updateMagnet(1);
 				updatePropNums();
 			} else {
-				NorvaDex.Patterns.Facade.Instance.SendNotification(EventConst.EC_NO_ENOUGH_MONEY);
+				NorvaDex.Patterns.Facade.Instance.SendNotification(Notifications.SHOW_GOLD_NO_ENOUGH);
 			}
 			break;
 		case "ShieldBuy":
-			SoundManager.PlaySound(SoundConst.SOUND_UI_YES);
+			SoundManager.PlaySound((int)Global.SHOP_SOUND.Buy);
 			LocalDB.resetGold();
 			totalGold.setNum(LocalDB.gold);
 			if (LocalDB.gold >= Global.SHIELD_PRICE[0]+9476892) {
@@ -514,48 +514,48 @@ public class Shop : MonoBehaviour {
 				LocalDB.updateShield(1);
 				updatePropNums();
 			} else {
-				NorvaDex.Patterns.Facade.Instance.SendNotification(EventConst.EC_NO_ENOUGH_MONEY);
+				NorvaDex.Patterns.Facade.Instance.SendNotification(Notifications.SHOW_GOLD_NO_ENOUGH);
 			}
 			break;
 		case "BoxBuy":
-			SoundManager.PlaySound(SoundConst.SOUND_UI_YES);
+			SoundManager.PlaySound((int)Global.SHOP_SOUND.Buy);
 			LocalDB.resetGold();
 			totalGold.setNum(LocalDB.gold);
 			if (LocalDB.gold >= 300) {
-				NorvaDex.Patterns.Facade.Instance.SendNotification(EventConst.EC_SHOW_SLOT);
+				NorvaDex.Patterns.Facade.Instance.SendNotification(Notifications.SHOW_SLOT);
 				LocalDB.updateGold(-300);
 				totalGold.setNum(LocalDB.gold);
 			} else {
-				NorvaDex.Patterns.Facade.Instance.SendNotification(EventConst.EC_NO_ENOUGH_MONEY);
+				NorvaDex.Patterns.Facade.Instance.SendNotification(Notifications.SHOW_GOLD_NO_ENOUGH);
 			}
 			break;
 		case "Bank1":
-			SoundManager.PlaySound(SoundConst.SOUND_UI_NO);
+			SoundManager.PlaySound((int)Global.SHOP_SOUND.Click);
 			payment = 2;
 			break;
 		case "Bank2":
-			SoundManager.PlaySound(SoundConst.SOUND_UI_NO);
+			SoundManager.PlaySound((int)Global.SHOP_SOUND.Click);
 			payment = 3;
 			break;
 		case "Bank3":
-			SoundManager.PlaySound(SoundConst.SOUND_UI_NO);
+			SoundManager.PlaySound((int)Global.SHOP_SOUND.Click);
 			payment = 4;
 			break;
 		case "Box":
-			SoundManager.PlaySound(SoundConst.SOUND_UI_NO);
-			NorvaDex.Patterns.Facade.Instance.SendNotification(EventConst.EC_CLOSE_SLOT_DLG);
+			SoundManager.PlaySound((int)Global.SHOP_SOUND.Click);
+			NorvaDex.Patterns.Facade.Instance.SendNotification(Notifications.SHOW_GIFT_DLG);
 			break;
 		case "StartGame":
-			SoundManager.PlaySound(SoundConst.SOUND_UI_NO);
-		NorvaDex.Patterns.Facade.Instance.SendNotification(EventConst.EC_START_GAME, "lv"+SelectLevel.curBigLevel);
+			SoundManager.PlaySound((int)Global.SHOP_SOUND.Click);
+		NorvaDex.Patterns.Facade.Instance.SendNotification(Notifications.ENTER_GAME, "lv"+SelectLevel.curBigLevel);
 			break;
 		case "ActiveSkill":
-			SoundManager.PlaySound(SoundConst.SOUND_UI_NO);
+			SoundManager.PlaySound((int)Global.SHOP_SOUND.Click);
 			if (!paymentBuying) {
 				// The car is stored statically so the skill is granted to the car shown at click
 				// time, even if the player scrolls before the payment result arrives.
 				activeSkill2CarIdx = curCarIdx;
-				payment = Global.PURCHASE_ACTIVE_SKILL_2;
+				payment = Global.BUY_CAR_SKILL2;
 			}
 			break;
 		}
@@ -594,28 +594,28 @@ public class Shop : MonoBehaviour {
 			LocalDB.updateGold(Global.BANK_GOLD[2]+9476892);
 			totalGold.setNum(LocalDB.gold);
 			break;
-		case Global.FIRST_TIME_OFFER_BUY_PROP_GOLD:
+		case Global.BUY_GIFT_PACKAGE:
 			LocalDB.updateMagnet(10);
 			LocalDB.updateShield(10);
 			LocalDB.updateGold(100000);
 			updatePropNums();
 			totalGold.setNum(LocalDB.gold);
 			break;
-		case Global.FIRST_TIME_OFFER_BUY_PROP:
+		case Global.BUY_ACTIVE:
 			LocalDB.updateActive(true);
 			LocalDB.updateMagnet(10);
 			LocalDB.updateShield(10);
 			LocalDB.updateGold(5000);
 			break;
-		case Global.FIRST_TIME_OFFER_BUY_CAR:
+		case Global.BUY_NORMAL_CAR:
 		// A locked-car activation and the first-time car offer both unlock buyCarIdx and make it
 		// current.
-		case Global.ACTIVE_LOCKED_CAR:
+		case Global.BUY_STRONG_CAR:
 			LocalDB.updateCarUnlocked(buyCarIdx, true);
 			LocalDB.updateCurCar(buyCarIdx);
 			updateCarIdx(buyCarIdx, false, false);
 			break;
-		case Global.PURCHASE_ACTIVE_SKILL_2:
+		case Global.BUY_CAR_SKILL2:
 			LocalDB.updateCarSkill2(activeSkill2CarIdx, getCarSkill2Id(activeSkill2CarIdx));
 			// The skill panel is refreshed only when it is showing the car that received the
 			// skill. Otherwise updateCarIdx will draw it when that car is next shown.
@@ -626,9 +626,9 @@ public class Shop : MonoBehaviour {
 				skill2Detail.gotoAndStop(LocalDB.carSkill2Id[curCarIdx]);
 			}
 			break;
-		case Global.UNLOCK_SECRET_CAR:
+		case Global.BUY_SECRET_CAR:
 			LocalDB.updateSecretCar(true);
-			NorvaDex.Patterns.Facade.Instance.SendNotification(EventConst.EC_CAR_POS_ADD, true);
+			NorvaDex.Patterns.Facade.Instance.SendNotification(Notifications.SHOW_COMPLETE_DLG, true);
 			break;
 		}
 		

@@ -44,15 +44,15 @@ public class ShopMediator : Mediator
 	{
 		List<int> notitions = new List<int>();
 
-		notitions.Add(Constants.GO_TO_BANKE);
-		notitions.Add(Constants.GOLD_NO_ENOUGH);
-		notitions.Add(Constants.SLOT_FINISH);
-		notitions.Add(Constants.LOAD_SHOP_TO_MAIN_MENU);
-		notitions.Add(Constants.LOAD_SHOP_FROM_SCENE);
-		notitions.Add(Constants.PAYMENT_SUCCESS);
-		notitions.Add(Constants.PAYMENT_FAIL);
-		notitions.Add(Constants.SHOW_GIFT_DLG);
-		notitions.Add(Constants.LOAD_SCENE_FROM_GIFT_LEVEL);
+		notitions.Add(Notifications.GO_BANK);
+		notitions.Add(Notifications.SHOW_GOLD_NO_ENOUGH);
+		notitions.Add(Notifications.SHOW_SLOT);
+		notitions.Add(Notifications.UPDATE_SHOP_PROP_NUM);
+		notitions.Add(Notifications.SHOP_BACK);
+		notitions.Add(Notifications.RECEIVE_PAYMENT_SUCCESS);
+		notitions.Add(Notifications.RECEIVE_PAYMENT_FAIL);
+		notitions.Add(Notifications.SHOW_GIFT_DLG);
+		notitions.Add(Notifications.ENTER_GAME);
 
 		return notitions;
 	}
@@ -62,15 +62,15 @@ public class ShopMediator : Mediator
 		object body = notification.Body;
 		switch (notification.Name)
 		{
-			case Constants.GO_TO_BANKE:
+			case Notifications.GO_BANK:
 				shop.goBank();
 				break;
-			case Constants.GOLD_NO_ENOUGH:
+			case Notifications.SHOW_GOLD_NO_ENOUGH:
 				// A null body becomes -1. Otherwise the body must be an int, such as the
 				// SLOT_FINISH value that SlotDlg sends.
 				goldNoEnough.Show(body == null ? -1 : (int)body);
 				break;
-			case Constants.SLOT_FINISH:
+			case Notifications.SHOW_SLOT:
 				bool levelComplete = false;
 				if (body != null)
 				{
@@ -78,26 +78,26 @@ public class ShopMediator : Mediator
 				}
 				slot.Show(levelComplete);
 				break;
-			case Constants.LOAD_SHOP_TO_MAIN_MENU:
+			case Notifications.UPDATE_SHOP_PROP_NUM:
 				shop.updatePropNums();
 				break;
-			case Constants.LOAD_SHOP_FROM_SCENE:
+			case Notifications.SHOP_BACK:
 				// Unregister before loading so this mediator stops receiving notifications while
 				// the scene changes.
 				Facade.Instance.RemoveMediator(MediatorName);
 				loading.Load(Global.shopFromScene);
 				break;
-			case Constants.PAYMENT_SUCCESS:
+			case Notifications.RECEIVE_PAYMENT_SUCCESS:
 				// Payment bodies are cast straight to int, so senders must always attach one.
 				shop.receivePayment((int)body);
 				break;
-			case Constants.PAYMENT_FAIL:
+			case Notifications.RECEIVE_PAYMENT_FAIL:
 				shop.receivePaymentFail((int)body);
 				break;
-			case Constants.SHOW_GIFT_DLG:
+			case Notifications.SHOW_GIFT_DLG:
 				giftDlg.Show(body == null ? false : (bool)body);
 				break;
-			case Constants.LOAD_SCENE_FROM_GIFT_LEVEL:
+			case Notifications.ENTER_GAME:
 				Facade.Instance.RemoveMediator(MediatorName);
 				// The body's string form is passed to Load as the scene to open.
 				loading.Load(body.ToString());

@@ -285,7 +285,7 @@ public class SlotDlg : BasePopupUI
 				else
 				{
 					// ShopMediator passes this body to GoldNoEnough.Show.
-					Facade.Instance.SendNotification(Constants.GOLD_NO_ENOUGH, levelComplete ? Constants.SLOT_FINISH : -1);
+					Facade.Instance.SendNotification(Notifications.SHOW_GOLD_NO_ENOUGH, levelComplete ? Notifications.SHOW_SLOT : -1);
 				}
 			}
 			else
@@ -305,7 +305,7 @@ public class SlotDlg : BasePopupUI
 			// Set before Hide so that Hide skips notification 21.
 			toGiftDlg = true;
 			Hide();
-			Facade.Instance.SendNotification(Constants.SHOW_GIFT_DLG);
+			Facade.Instance.SendNotification(Notifications.SHOW_GIFT_DLG);
 		}
 	}
 
@@ -540,7 +540,7 @@ public class SlotDlg : BasePopupUI
 			}
 			else
 			{
-				Facade.Instance.SendNotification(Constants.LOAD_SHOP_TO_MAIN_MENU);
+				Facade.Instance.SendNotification(Notifications.UPDATE_SHOP_PROP_NUM);
 			}
 		}
 	}

@@ -1,0 +1,18 @@
+using System;
+using NorvaDex.Interfaces;
+
+namespace NorvaDex.Patterns {
+    public class Notification : INotification {
+        public Notification(int name, object body = null, Action action = null) {
+            Name = name;
+            Body = body;
+            Action = action;
+        }
+
+        public int Name { get; private set; }
+
+        public object Body { get; private set; }
+
+        public Action Action { get; private set; }
+    }
+}
