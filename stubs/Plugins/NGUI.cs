@@ -117,8 +117,7 @@ public class UIPanel : MonoBehaviour
     static UIPanel Nearest(Transform t)
     {
         for (; t != null; t = t.parent)
-            foreach (Component c in t.GetComponentsInChildren<UIPanel>())
-                if (c.transform == t) return (UIPanel)c;
+            if (t.gameObject.GetComponents<UIPanel>().Length > 0) return t.gameObject.GetComponents<UIPanel>()[0];
         return null;
     }
 }

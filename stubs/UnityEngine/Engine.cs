@@ -78,9 +78,11 @@ namespace UnityEngine
             while (Time.fixedTime + Time.fixedDeltaTime <= Time.time + 1e-5f)
             {
                 Time.fixedTime += Time.fixedDeltaTime;
+                Time.deltaTime = Time.fixedDeltaTime;
                 Run(b => b.Invoke("FixedUpdate"));
                 Physics.Step();
             }
+            Time.deltaTime = dt;
             Run(b => b.Invoke("Update"));
             Run(b => b.Invoke("OnGUI"));
             EndFrame();

@@ -121,6 +121,8 @@ namespace UnityEngine
 
         public Component GetComponent(Type type) { return GetComponent(type, placeholder); }
 
+        public T[] GetComponents<T>() where T : Component { return components.OfType<T>().ToArray(); }
+
         internal Component GetComponent(Type type, bool make)
         {
             foreach (Component c in components) if (type.IsInstanceOfType(c)) return c;
@@ -209,7 +211,8 @@ namespace UnityEngine
             }
             catch (TargetInvocationException e)
             {
-                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+                // As in Unity, a script's exception is logged and the frame goes on.
+                Engine.Output("[exception] " + e.InnerException);
             }
             return true;
         }
