@@ -99,7 +99,9 @@ public class ExportInfo : MonoBehaviour
 			infos[i] = info;
 		}
 		
-		string str = LitJson.JsonMapper.ToJson(infos);
+		// LitJson writes a whole float without a fraction; the loader reads every number but the
+		// id as a double, so whole values get their ".0" back.
+		string str = System.Text.RegularExpressions.Regex.Replace(LitJson.JsonMapper.ToJson(infos), "(\"(?:x|y|z|aX|aY|aZ)\":-?\\d+)(?=[,}])", "$1.0");
 		
 		sw.WriteLine(str);
 		sw.Close();

@@ -1762,6 +1762,7 @@ public class PlayerCar : MonoBehaviour
 
 	public void eatMagnet()
 	{
+		useMagnet();
 	}
 
 	/// <summary>

@@ -9,11 +9,19 @@ using UnityEngine;
 
 public static class Player
 {
-    /// <summary>Starts afresh (no objects, clock at 0) with the named scene.</summary>
+    /// <summary>Starts afresh (no objects, clock at 0) with the named scene. A device enters at the
+    /// splash and reaches every screen through the main menu, whose Start installs the payment
+    /// handlers; a start at another screen passes through the menu for one frame.</summary>
     public static void Start(string scene)
     {
         Engine.SceneBuilder = SceneTable.Build;
         Engine.Reset();
+        if (!scene.StartsWith("Splash") && scene != "MainMenu")
+        {
+            Engine.LoadScene("MainMenu");
+            Engine.Frame();
+            NorvaDex.Patterns.Facade.Instance.RemoveMediator(typeof(MainMenuMediator).Name);
+        }
         Engine.LoadScene(scene);
     }
 

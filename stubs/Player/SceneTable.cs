@@ -109,13 +109,14 @@ public static class SceneTable
 
     static Transform Anchor(string root) { return GameObject.Find("/" + root + "/Camera/Anchor").transform; }
 
-    /// <summary>A dialog with its backdrop art (a widget, so the panel counts it while it shows)
-    /// and the buttons it answers to.</summary>
+    /// <summary>A dialog, saved hidden, with its backdrop art (a widget, so the panel counts it
+    /// while it shows) and the buttons it answers to.</summary>
     static GameObject Dialog(string name, Type script, params string[] buttons)
     {
         GameObject go = Node(Anchor("Popup").Find("Popup"), name, script);
         go.AddComponent<UISprite>();
         Buttons(go.transform, buttons);
+        go.SetActive(false);
         return go;
     }
 
@@ -248,8 +249,12 @@ public static class SceneTable
 
     static void Level()
     {
+        // The race camera: behind and above the car, its backdrop "Bg" far ahead (where the
+        // track's pieces and props are laid out).
         GameObject cam = Root("Main Camera", typeof(Camera));
         cam.tag = "MainCamera";
+        At(cam.transform, 0, 8, -14).localEulerAngles = new Vector3(20, 0, 0);
+        At(cam.transform.Find("Bg"), 0, 0, 120).localEulerAngles = new Vector3(-20, 0, 0);
         GameUI ui = Add<GameUI>(Anchor("UIRoot"), "GameUI");
         Buttons(ui.transform, "Pause", "Help");
         Digits(ui.transform, "StartLevel/SubLevel");
@@ -277,8 +282,11 @@ public static class SceneTable
         Digits(Dialog("Revive", typeof(ReviveDlg), "Buy", "Close").transform, "GoldNum");
         Dialog("ReviewDlg", typeof(ReviewDlg), "Yes", "No");
         Dialog("AllHelp", typeof(AllHelp), "Left", "Right", "Close").transform.Find("Detail").gameObject.AddComponent<UISpriteAnimation>().atlasFrames = 16;
-        Script<SecretCarDlg>(Dialog("SecretCarDlg", typeof(SecretCarDlg), "Buy", "Close")).secretCarTrans =
-            Anchor("Popup").Find("Popup/SecretCarDlg/Car");
+        // The secret car is drawn by an effect camera over a dimmed backdrop.
+        SecretCarDlg secretCar = Script<SecretCarDlg>(Dialog("SecretCarDlg", typeof(SecretCarDlg), "Buy", "Close"));
+        secretCar.secretCarTrans = secretCar.transform.Find("EffectCamera/SecretCar");
+        secretCar.bg = Add<UISprite>(Anchor("Popup").Find("Popup"), "Backdrop");
+        secretCar.bg.gameObject.SetActive(false);
         ShopDialogs();
     }
 }
