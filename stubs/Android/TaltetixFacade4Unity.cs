@@ -8,6 +8,11 @@ namespace com.hlsdk
     {
         public static void Init(object activity) { Engine.Output("[native] Init"); }
 
+        /// <summary>The activity's lifecycle, which the SDK follows; nothing to do off a device.</summary>
+        public static void OnStart() { }
+        public static void OnStop() { }
+        public static void OnDestroy() { }
+
         public static bool IsMusicOn() { return true; }
 
         public static bool IsBillingSupported() { return true; }

@@ -14,6 +14,8 @@ public static class Player
     /// handlers; a start at another screen passes through the menu for one frame.</summary>
     public static void Start(string scene)
     {
+        // The native stand-ins are found by name at run time, as on a device; load them now.
+        typeof(com.hlsdk.TaltetixFacade4Unity).ToString();
         Engine.SceneBuilder = SceneTable.Build;
         Engine.Reset();
         if (!scene.StartsWith("Splash") && scene != "MainMenu")

@@ -6,8 +6,6 @@ public static class Program
 {
     public static int Main(string[] args)
     {
-        // The native stand-ins are found by name at run time, as on a device; load them now.
-        typeof(com.hlsdk.TaltetixFacade4Unity).ToString();
         Player.Start(args.Length > 0 ? args[0] : "Splash");
         string line;
         while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)

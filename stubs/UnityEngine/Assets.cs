@@ -36,6 +36,12 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>The assemblies loaded beside the engine (in its own load context).</summary>
+        internal static IEnumerable<Assembly> Loaded()
+        {
+            return System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(typeof(Resources).Assembly).Assemblies;
+        }
+
         public static Object Load(string path) { return Load(path, typeof(Object)); }
 
         public static Object Load(string path, Type type)
@@ -75,7 +81,7 @@ namespace UnityEngine
 
         internal static Type FindType(string name)
         {
-            Type t = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name) ?? a.GetType("UnityEngine." + name)).FirstOrDefault(x => x != null);
+            Type t = Loaded().Select(a => a.GetType(name) ?? a.GetType("UnityEngine." + name)).FirstOrDefault(x => x != null);
             if (t == null) throw new TypeLoadException("No component type " + name);
             return t;
         }
@@ -186,7 +192,7 @@ namespace UnityEngine
 
         public AndroidJavaClass(string className) : base(null)
         {
-            type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(className)).FirstOrDefault(t => t != null);
+            type = Resources.Loaded().Select(a => a.GetType(className)).FirstOrDefault(t => t != null);
             if (type == null) throw new InvalidOperationException("java.lang.ClassNotFoundException: " + className);
         }
 

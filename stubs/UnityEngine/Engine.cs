@@ -210,7 +210,7 @@ namespace UnityEngine
             {
                 bool standIn = type.Assembly == typeof(Engine).Assembly || type.Assembly.GetName().Name == "Plugins";
                 foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if ((f.IsPublic || standIn) && !f.IsInitOnly && !f.IsNotSerialized)
+                    if ((f.IsPublic || standIn) && !f.IsInitOnly && (f.Attributes & FieldAttributes.NotSerialized) == 0)
                         f.SetValue(to, Remap(f.GetValue(from), map));
             }
         }

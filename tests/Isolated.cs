@@ -1,0 +1,95 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Runtime.Loader;
+using System.Text;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Runs a test body as a new start of the player: the game, the stand-ins and this assembly are
+/// loaded afresh, so every static (saved data in memory, singletons, the engine's clock) begins
+/// anew, with its own PlayerPrefs file. Bodies capture nothing.
+/// </summary>
+public static class Isolated
+{
+    static readonly string[] Own = { "Tests", "Player", "Assembly-CSharp", "UnityEngine", "Plugins", "Android", "LitJSON" };
+
+    class Context : AssemblyLoadContext
+    {
+        public Context() : base(true) { }
+
+        protected override Assembly Load(AssemblyName name)
+        {
+            string path = Path.Combine(AppContext.BaseDirectory, name.Name + ".dll");
+            return Array.IndexOf(Own, name.Name) >= 0 && File.Exists(path) ? LoadFromAssemblyPath(path) : null;
+        }
+    }
+
+    public static void Run(Action body) { Run(body.Method, null); }
+
+    public static void Run(Action<string> body, string arg) { Run(body.Method, arg); }
+
+    static void Run(MethodInfo body, string arg)
+    {
+        Environment.SetEnvironmentVariable("PLAYER_PREFS", Path.Combine(Path.GetTempPath(), "player-prefs-" + Guid.NewGuid() + ".txt"));
+        Directory.SetCurrentDirectory(Root);
+        Context context = new Context();
+        try
+        {
+            Type type = context.LoadFromAssemblyName(typeof(Isolated).Assembly.GetName()).GetType(body.DeclaringType.FullName);
+            MethodInfo method = type.GetMethod(body.Name, BindingFlags.Static | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            method.Invoke(method.IsStatic ? null : Activator.CreateInstance(type, true), arg == null ? null : new object[] { arg });
+        }
+        catch (TargetInvocationException e)
+        {
+            System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+        }
+        finally
+        {
+            context.Unload();
+        }
+    }
+
+    /// <summary>The checkout (where Assets/ is).</summary>
+    public static string Root
+    {
+        get
+        {
+            DirectoryInfo d = new DirectoryInfo(AppContext.BaseDirectory);
+            while (!Directory.Exists(Path.Combine(d.FullName, "Assets"))) d = d.Parent;
+            return d.FullName;
+        }
+    }
+}
+
+/// <summary>The player as a user drives it, inside an isolated body: what it printed is kept.</summary>
+public static class Play
+{
+    static StringBuilder log;
+
+    public static void Start(string scene)
+    {
+        log = new StringBuilder();
+        Engine.Output = line => log.AppendLine(line);
+        Player.Start(scene);
+    }
+
+    /// <summary>Runs command lines; a script's exception fails the test.</summary>
+    public static void Do(params string[] commands)
+    {
+        foreach (string c in commands) Player.Run(c);
+        Assert.DoesNotContain("[exception]", Log);
+    }
+
+    public static string Log { get { return log.ToString(); } }
+
+    public static string Show(string name = null) { return Player.Show(name); }
+
+    public static Transform Find(string name) { return Player.Find(name); }
+
+    /// <summary>Forgets what was printed so far.</summary>
+    public static void Clear() { log.Clear(); }
+}
