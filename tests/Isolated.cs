@@ -90,6 +90,22 @@ public static class Play
 
     public static Transform Find(string name) { return Player.Find(name); }
 
+    /// <summary>Whether the object at "name/child/path" (name found as by click) is active.</summary>
+    public static bool Active(string path)
+    {
+        int i = path.IndexOf('/');
+        Transform t = Player.Find(i < 0 ? path : path.Substring(0, i));
+        if (t != null && i >= 0)
+            foreach (string part in path.Substring(i + 1).Split('/'))
+            {
+                Transform next = null;
+                foreach (Transform c in t) if (c.name == part) next = c;
+                t = next;
+                if (t == null) break;
+            }
+        return t != null && t.gameObject.activeInHierarchy;
+    }
+
     /// <summary>Forgets what was printed so far.</summary>
     public static void Clear() { log.Clear(); }
 }
