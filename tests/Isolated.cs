@@ -90,19 +90,23 @@ public static class Play
 
     public static Transform Find(string name) { return Player.Find(name); }
 
-    /// <summary>Whether the object at "name/child/path" (name found as by click) is active.</summary>
+    /// <summary>The object at "name/child/path", name found as by click; null where there is none.</summary>
+    public static Transform At(string path)
+    {
+        string[] parts = path.Split('/');
+        Transform t = Player.Find(parts[0]);
+        for (int i = 1; i < parts.Length && t != null; i++)
+        {
+            Transform next = null;
+            foreach (Transform c in t) if (c.name == parts[i]) next = c;
+            t = next;
+        }
+        return t;
+    }
+
     public static bool Active(string path)
     {
-        int i = path.IndexOf('/');
-        Transform t = Player.Find(i < 0 ? path : path.Substring(0, i));
-        if (t != null && i >= 0)
-            foreach (string part in path.Substring(i + 1).Split('/'))
-            {
-                Transform next = null;
-                foreach (Transform c in t) if (c.name == part) next = c;
-                t = next;
-                if (t == null) break;
-            }
+        Transform t = At(path);
         return t != null && t.gameObject.activeInHierarchy;
     }
 

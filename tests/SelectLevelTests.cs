@@ -4,7 +4,7 @@ using Xunit;
 /// <summary>The level select.</summary>
 public class SelectLevelTests
 {
-    static AnimNum Number(string name) { return Play.Find(name).GetComponent<AnimNum>(); }
+    static AnimNum Number(string path) { return Play.At(path).GetComponent<AnimNum>(); }
 
     [Fact]
     public void The_screen_shows_gold_stars_and_which_levels_are_open_won_and_perfect() => Isolated.Run(() =>

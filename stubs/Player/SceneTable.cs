@@ -219,7 +219,7 @@ public static class SceneTable
     {
         Shop shop = Add<Shop>(Anchor("UIRoot"), "Shop");
         Transform t = shop.transform;
-        Buttons(t, "Back", "CarMoneyBuy", "WeaponMoneyBuy");
+        Buttons(t, "Back");
         shop.carContent = t.Find("CarContent").gameObject;
         shop.weaponContent = t.Find("WeaponContent").gameObject;
         shop.bankContent = t.Find("BankContent").gameObject;
@@ -243,8 +243,9 @@ public static class SceneTable
     static void Payment()
     {
         UIRoot("Payment");
-        Node(Anchor("Payment"), "Payment", typeof(PaymentDlg));
-        Buttons(Anchor("Payment").Find("Payment/SecondPage"), "Pay");
+        GameObject dialog = Node(Anchor("Payment"), "Payment/PaymentDlg", typeof(PaymentDlg));
+        dialog.AddComponent<UISprite>();
+        Buttons(dialog.transform, "SecondPage/Pay");
     }
 
     static void Level()

@@ -246,11 +246,10 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Seeded once per process; Range(int) excludes max, Range(float) includes it.</summary>
+    /// <summary>Range(int) excludes max, Range(float) includes it.</summary>
     public static class Random
     {
-        static System.Random rng = new System.Random();
-        public static int seed { set { rng = new System.Random(value); } }
+        static readonly System.Random rng = new System.Random();
         public static int Range(int min, int max) { return max <= min ? min : rng.Next(min, max); }
         public static float Range(float min, float max) { return min + (float)rng.NextDouble() * (max - min); }
     }
