@@ -147,6 +147,8 @@ public class GameUI : BaseUI {
 		readyNum2 = tmp.Find("2");
 		readyNum3 = tmp.Find("3");
 		readyGo = tmp.Find("Go");
+		// Only the digits start hidden; the container stays on so each digit can show by itself.
+		CommonUtil.SetActiveSelf(tmp.gameObject, true);
 		// Records the digit's resting spot; every countdown digit and "Go" enter from startPos,
 		// settle at originPos and leave to endPos, so they all share one placement.
 		originPos = readyNum3.localPosition;

@@ -272,7 +272,8 @@ namespace UnityEngine
                 if (next == null)
                 {
                     if (!t.gameObject.placeholder) return null;
-                    GameObject go = new GameObject(part, false) { placeholder = true, asset = t.gameObject.asset };
+                    // Made as the scene would hold it: hidden when its parent was hidden with it.
+                    GameObject go = new GameObject(part, false) { placeholder = true, asset = t.gameObject.asset, activeSelfFlag = t.gameObject.activeSelfFlag };
                     go.transform._parent = t;
                     t.children.Add(go.transform);
                     next = go.transform;
