@@ -113,3 +113,36 @@ public static class Play
     /// <summary>Forgets what was printed so far.</summary>
     public static void Clear() { log.Clear(); }
 }
+
+/// <summary>A race as a user starts it: from the level select, through the shop, to "Go".</summary>
+public static class Race
+{
+    public static void Start(int big, int sub)
+    {
+        LocalDB.updateMaxBigLevel(big);
+        LocalDB.updateMaxSubLevel(sub);
+        LocalDB.updateSceneUnlocked(big, true);
+        Play.Start("SelectLevel");
+        Play.Do("wait 2");
+        for (int i = 0; i < big; i++) Play.Do("click Right", "wait 0.5");
+        Play.Do("click " + big + "_" + sub, "wait 3", "click StartGame");
+        Until(() => PlayerCar.isReady, 15);
+    }
+
+    /// <summary>Runs frames until the condition holds (fails after the given game seconds).</summary>
+    public static void Until(System.Func<bool> condition, float seconds)
+    {
+        float end = Time.time + seconds;
+        while (!condition())
+        {
+            Assert.True(Time.time < end, "timed out");
+            Engine.Frame();
+        }
+        Assert.DoesNotContain("[exception]", Play.Log);
+    }
+
+    public static Transform Car { get { return PlayerCar.instance.trans; } }
+
+    /// <summary>Drives on until the car has passed z.</summary>
+    public static void To(float z) { Until(() => Car.position.z >= z, 20); }
+}

@@ -259,6 +259,8 @@ public static class SceneTable
         GameUI ui = Add<GameUI>(Anchor("UIRoot"), "GameUI");
         Buttons(ui.transform, "Pause", "Help");
         Digits(ui.transform, "StartLevel/SubLevel");
+        // The progress icon travels up the bar, which is centred on zero.
+        At(ui.transform.Find("Percent/Icon"), 0, -100, 0);
         ui.tomatoPrefeb = ((GameObject)Resources.Load("UI/Tomato")).transform;
         ui.balloonPrefeb = ((GameObject)Resources.Load("UI/Balloon")).transform;
         ui.textPrefeb = ((GameObject)Resources.Load("UI/TextTip")).transform;
