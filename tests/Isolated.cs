@@ -93,6 +93,7 @@ public static class Play
     /// <summary>The object at "name/child/path", name found as by click; null where there is none.</summary>
     public static Transform At(string path)
     {
+        if (path.StartsWith("/")) return Player.Find(path);
         string[] parts = path.Split('/');
         Transform t = Player.Find(parts[0]);
         for (int i = 1; i < parts.Length && t != null; i++)
@@ -120,7 +121,7 @@ public static class Race
     public static void Start(int big, int sub)
     {
         LocalDB.updateMaxBigLevel(big);
-        LocalDB.updateMaxSubLevel(sub);
+        LocalDB.updateMaxSubLevel(sub + 1);
         LocalDB.updateSceneUnlocked(big, true);
         Play.Start("SelectLevel");
         Play.Do("wait 2");

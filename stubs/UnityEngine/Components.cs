@@ -133,6 +133,8 @@ namespace UnityEngine
                 .SelectMany(g => g.components.OfType<Collider>()).Where(c => c.enabled).ToList();
         }
 
+        static bool Live(Collider c) { return c && c.enabled && c.gameObject.activeInHierarchy; }
+
         internal static void Reset() { touching.Clear(); gravity = new Vector3(0, -9.81f, 0); }
 
         /// <summary>Each fixed step: a body's collider that starts to overlap another collider sends
@@ -151,9 +153,10 @@ namespace UnityEngine
                     if (!a.bounds.Intersects(b.bounds)) continue;
                     var pair = Tuple.Create(a, b);
                     now.Add(pair);
-                    if (touching.Contains(pair)) continue;
-                    if (a) a.gameObject.SendMessage("OnCollisionEnter", new Collision(b));
-                    if (b) b.gameObject.SendMessage("OnCollisionEnter", new Collision(a));
+                    // Nothing is sent to a side that an earlier message this step turned off.
+                    if (touching.Contains(pair) || !Live(a) || !Live(b)) continue;
+                    a.gameObject.SendMessage("OnCollisionEnter", new Collision(b));
+                    if (Live(b)) b.gameObject.SendMessage("OnCollisionEnter", new Collision(a));
                 }
             }
             touching = now;
