@@ -158,12 +158,18 @@ public static class SceneTable
         Dialog("GiftDlg", typeof(GiftDlg), "Buy", "Cancel");
     }
 
+    /// <summary>The music and sound sliders of a dialog, each a 300 wide bar.</summary>
+    static void Bars(GameObject dialog)
+    {
+        foreach (string bar in new[] { "MusicBar", "SoundBar" })
+            Box(At(Add<UISlider>(dialog.transform, bar).transform, 0, bar == "MusicBar" ? 60 : -20, 0), 300, 40);
+    }
+
     static void SettingDialog()
     {
         GameObject setting = Dialog("Setting", typeof(SettingDlg), "Slip", "Gravity");
         Box(setting.transform, 600, 400);
-        foreach (string bar in new[] { "MusicBar", "SoundBar" })
-            Box(At(Add<UISlider>(setting.transform, bar).transform, 0, bar == "MusicBar" ? 60 : -20, 0), 300, 40);
+        Bars(setting);
     }
 
     static void MainMenu()
@@ -266,21 +272,23 @@ public static class SceneTable
         ui.textPrefeb = ((GameObject)Resources.Load("UI/TextTip")).transform;
         Root("Game", typeof(Game));
 
-        Digits(Dialog("Pause", typeof(PauseDlg), "Resume", "Restart", "Menu", "GiftBox", "Slip", "Gravity").transform, "SubLevel");
+        GameObject pause = Dialog("Pause", typeof(PauseDlg), "Resume", "Restart", "Menu", "GiftBox", "Slip", "Gravity");
+        Digits(pause.transform, "SubLevel");
+        Bars(pause);
         CompleteDlg complete = Script<CompleteDlg>(Dialog("Complete", typeof(CompleteDlg), "Next", "Restart", "Menu"));
-        complete.CompleteEffect = complete.transform.Find("Effect").gameObject;
+        complete.CompleteEffect = complete.transform.Find("EffectCamera/Effect").gameObject;
         Digits(complete.transform, "SubLevel");
         Digits(Dialog("Failed", typeof(FailedDlg), "Menu", "Restart", "CheckOut").transform, "SubLevel");
         Dialog("Help", typeof(HelpDlg)).transform.Find("Detail").gameObject.AddComponent<UISpriteAnimation>().atlasFrames = 16;
         MagnetNoEnough magnet = Script<MagnetNoEnough>(Dialog("MagnetNoEnough", typeof(MagnetNoEnough), "Close"));
-        magnet.magnetModel1 = magnet.transform.Find("Model1");
-        magnet.magnetModel2 = magnet.transform.Find("Model2");
-        magnet.magnetModel3 = magnet.transform.Find("Model3");
+        magnet.magnetModel1 = magnet.transform.Find("EffectCamera/Models/Model1");
+        magnet.magnetModel2 = magnet.transform.Find("EffectCamera/Models/Model2");
+        magnet.magnetModel3 = magnet.transform.Find("EffectCamera/Models/Model3");
         Digits(magnet.transform, "Buy1/GoldNum1", "Buy2/GoldNum2", "Buy3/GoldNum3");
         ShieldNoEnough shield = Script<ShieldNoEnough>(Dialog("ShieldNoEnough", typeof(ShieldNoEnough), "Close"));
-        shield.shieldModel1 = shield.transform.Find("Model1");
-        shield.shieldModel2 = shield.transform.Find("Model2");
-        shield.shieldModel3 = shield.transform.Find("Model3");
+        shield.shieldModel1 = shield.transform.Find("EffectCamera/Models/Model1");
+        shield.shieldModel2 = shield.transform.Find("EffectCamera/Models/Model2");
+        shield.shieldModel3 = shield.transform.Find("EffectCamera/Models/Model3");
         Digits(shield.transform, "Buy1/GoldNum1", "Buy2/GoldNum2", "Buy3/GoldNum3");
         Digits(Dialog("Revive", typeof(ReviveDlg), "Buy", "Close").transform, "GoldNum");
         Dialog("ReviewDlg", typeof(ReviewDlg), "Yes", "No");

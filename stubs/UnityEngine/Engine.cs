@@ -175,6 +175,7 @@ namespace UnityEngine
             Application.targetFrameRate = -1;
             Input.Reset();
             Physics.Reset();
+            Random.Reset();
         }
 
         internal static GameObject Clone(GameObject src, Transform parent, Dictionary<Object, Object> map)

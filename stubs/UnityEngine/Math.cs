@@ -246,10 +246,12 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Range(int) excludes max, Range(float) includes it.</summary>
+    /// <summary>Range(int) excludes max, Range(float) includes it. Each start of the player draws
+    /// the same sequence, so runs repeat.</summary>
     public static class Random
     {
-        static readonly System.Random rng = new System.Random();
+        static System.Random rng = new System.Random(0);
+        internal static void Reset() { rng = new System.Random(0); }
         public static int Range(int min, int max) { return max <= min ? min : rng.Next(min, max); }
         public static float Range(float min, float max) { return min + (float)rng.NextDouble() * (max - min); }
     }
