@@ -68,4 +68,22 @@ public class PropTests
         Assert.True(PlayerCar.shieldState);
         Race.Until(() => PlayerCar.showComplete, 20);
     });
+
+    [Fact]
+    public void In_the_race_gold_packs_answer_unpaid_and_a_paid_pack_adds_its_real_gold() => Isolated.Run(() =>
+    {
+        LocalDB.Init();
+        LocalDB.updateShield(-1);
+        Race.Start(0, 1);
+        Play.Do("click Shield", "wait 1", "click Buy1", "wait 1", "click Yes", "wait 0.5");
+        Assert.Contains("[native] DoBilling 2", Play.Log);
+        Assert.Contains("[toast] The purchase did not go through.", Play.Log);
+        Assert.True(Play.Active("ShieldNoEnough"));
+        Assert.Equal(300, LocalDB.gold);
+        Play.Do("click Buy1", "wait 1", "click Yes");
+        com.unity3d.player.UnityPlayer.UnitySendMessage("TaltetixListener", "TaltetixPaymentOnSuccess", "2:ok");
+        Play.Do("wait 0.5");
+        Assert.Equal(10300, LocalDB.gold);
+        Assert.True(Play.Active("ShieldNoEnough"));
+    });
 }
