@@ -34,7 +34,8 @@ public static class Isolated
 
     static void Run(MethodInfo body, string arg)
     {
-        Environment.SetEnvironmentVariable("PLAYER_PREFS", Path.Combine(Path.GetTempPath(), "player-prefs-" + Guid.NewGuid() + ".txt"));
+        string prefs = Path.Combine(Path.GetTempPath(), "player-prefs-" + Guid.NewGuid() + ".txt");
+        Environment.SetEnvironmentVariable("PLAYER_PREFS", prefs);
         Directory.SetCurrentDirectory(Root);
         Context context = new Context();
         try
@@ -50,6 +51,7 @@ public static class Isolated
         finally
         {
             context.Unload();
+            File.Delete(prefs);
         }
     }
 

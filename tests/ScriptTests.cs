@@ -54,6 +54,8 @@ public class ScriptTests
         Assert.Equal(160, Game.levelTotalDis);
         Assert.Equal(2, Game.instance.items.Count);
         Assert.Equal(new[] { "Candy", "Box" }, Game.instance.items.ConvertAll(i => i.name));
+        Directory.SetCurrentDirectory(Isolated.Root);
+        Directory.Delete(dir, true);
     });
 
     [Fact]
