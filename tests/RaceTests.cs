@@ -92,15 +92,21 @@ public class RaceTests
         Assert.False(PlayerCar.shieldState);
     });
 
+    /// <summary>Down to one life, the car is steered into the fence, which takes the last.</summary>
+    static void LoseTheLastLife()
+    {
+        GameUI.instance.updateLife(-2, false, false);
+        Race.To(300);
+        Play.Do("tilt 0 -0.3 0");
+        Race.Until(() => ReviveDlg.isShow, 10);
+    }
+
     [Fact]
     public void At_no_lives_left_the_revive_offer_opens_and_bought_with_gold_the_race_goes_on() => Isolated.Run(() =>
     {
         Race.Start(0, 1);
         LocalDB.gold = 5000;
-        GameUI.instance.updateLife(-2, false, false);
-        Race.To(300);
-        Play.Do("tilt 0 -0.3 0");
-        Race.Until(() => ReviveDlg.isShow, 10);
+        LoseTheLastLife();
         Play.Do("click Buy", "wait 3");
         Assert.Equal(0, LocalDB.gold);
         Assert.Equal(3, GameUI.life);
@@ -113,10 +119,7 @@ public class RaceTests
     public void Without_the_gold_a_revive_goes_to_the_failed_dialog_whose_buttons_work() => Isolated.Run(() =>
     {
         Race.Start(0, 1);
-        GameUI.instance.updateLife(-2, false, false);
-        Race.To(300);
-        Play.Do("tilt 0 -0.3 0");
-        Race.Until(() => ReviveDlg.isShow, 10);
+        LoseTheLastLife();
         Play.Do("click Buy", "wait 1");
         Assert.True(Play.Active("Failed"));
         Play.Do("click CheckOut", "wait 0.2");
@@ -132,10 +135,7 @@ public class RaceTests
     public void Closing_the_revive_offer_fails_the_run_and_Menu_returns_to_the_level_select() => Isolated.Run(() =>
     {
         Race.Start(0, 1);
-        GameUI.instance.updateLife(-2, false, false);
-        Race.To(300);
-        Play.Do("tilt 0 -0.3 0");
-        Race.Until(() => ReviveDlg.isShow, 10);
+        LoseTheLastLife();
         Play.Do("click Close", "wait 1", "click Menu", "wait 2");
         Assert.Equal("SelectLevel", Application.loadedLevelName);
     });

@@ -106,7 +106,7 @@ public static class Player
     {
         Transform t = Find(name);
         if (t == null) throw new ArgumentException("no active object " + name);
-        UICamera.lastHit = new RaycastHit(t, t.position, Vector3.back, 0);
+        UICamera.lastHit = new RaycastHit(t, Vector3.back);
         for (Transform p = t; p != null; p = p.parent)
             foreach (MonoBehaviour b in p.gameObject.GetComponents<MonoBehaviour>())
                 if (Handles(b))

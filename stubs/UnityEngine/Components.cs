@@ -104,22 +104,18 @@ namespace UnityEngine
 
     public class Collision
     {
-        public Collision(Collider other) { collider = other; }
-        public Collider collider { get; private set; }
-        public Transform transform { get { return collider.transform; } }
-        public GameObject gameObject { get { return collider.gameObject; } }
+        public Collision(Collider other) { transform = other.transform; }
+        public Transform transform { get; private set; }
     }
 
     public struct RaycastHit
     {
-        public RaycastHit(Transform transform, Vector3 point, Vector3 normal, float distance)
+        public RaycastHit(Transform transform, Vector3 normal)
         {
-            this.transform = transform; this.point = point; this.normal = normal; this.distance = distance;
+            this.transform = transform; this.normal = normal;
         }
         public Transform transform { get; private set; }
-        public Vector3 point { get; private set; }
         public Vector3 normal { get; private set; }
-        public float distance { get; private set; }
     }
 
     public static class Physics
@@ -182,7 +178,7 @@ namespace UnityEngine
                 if ((layerMask & (1 << c.gameObject.layer)) == 0 || !c.bounds.IntersectRay(ray, out d) || d > maxDistance || d >= best) continue;
                 best = d;
                 Vector3 p = ray.origin + ray.direction * d;
-                hitInfo = new RaycastHit(c.transform, p, FaceNormal(c.bounds, p), d);
+                hitInfo = new RaycastHit(c.transform, FaceNormal(c.bounds, p));
             }
             return best < float.MaxValue;
         }
