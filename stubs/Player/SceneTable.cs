@@ -2,7 +2,6 @@
 // nothing else creates or looks up) and the inspector values the scripts read without a check.
 // Everything else is a blank placeholder that the engine fills on demand.
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 public static class SceneTable
@@ -137,13 +136,11 @@ public static class SceneTable
         }
     }
 
-    static T Script<T>(GameObject go) where T : Component { return go.GetComponent<T>(); }
-
     /// <summary>The gift offer, the shop's not-enough-gold question and the slot machine.</summary>
     static void ShopDialogs()
     {
         Dialog("GoldNoEnough", typeof(GoldNoEnough), "Yes", "No");
-        SlotDlg slot = Script<SlotDlg>(Dialog("SlotDlg", typeof(SlotDlg), "StartGo", "CloseBtn", "GiftBox"));
+        SlotDlg slot = Dialog("SlotDlg", typeof(SlotDlg), "StartGo", "CloseBtn", "GiftBox").GetComponent<SlotDlg>();
         Digits(slot.transform, "Gold/GoldNum");
         // Rarest prize first: slotGo takes the first threshold (100 - chance) the roll reaches.
         slot.itemReward = new[] { SlotDlg.ITEM_TYPE.goldX5000, SlotDlg.ITEM_TYPE.magnetX2, SlotDlg.ITEM_TYPE.shieldX2,
@@ -261,7 +258,7 @@ public static class SceneTable
         GameObject cam = Root("Main Camera", typeof(Camera));
         cam.tag = "MainCamera";
         At(cam.transform, 0, 8, -14).localEulerAngles = new Vector3(20, 0, 0);
-        At(cam.transform.Find("Bg"), 0, 0, 120).localEulerAngles = new Vector3(-20, 0, 0);
+        At(cam.transform.Find("Bg"), 0, 0, 120);
         GameUI ui = Add<GameUI>(Anchor("UIRoot"), "GameUI");
         Buttons(ui.transform, "Pause", "Help");
         Digits(ui.transform, "StartLevel/SubLevel");
@@ -275,17 +272,17 @@ public static class SceneTable
         GameObject pause = Dialog("Pause", typeof(PauseDlg), "Resume", "Restart", "Menu", "GiftBox", "Slip", "Gravity");
         Digits(pause.transform, "SubLevel");
         Bars(pause);
-        CompleteDlg complete = Script<CompleteDlg>(Dialog("Complete", typeof(CompleteDlg), "Next", "Restart", "Menu"));
+        CompleteDlg complete = Dialog("Complete", typeof(CompleteDlg), "Next", "Restart", "Menu").GetComponent<CompleteDlg>();
         complete.CompleteEffect = complete.transform.Find("EffectCamera/Effect").gameObject;
         Digits(complete.transform, "SubLevel");
         Digits(Dialog("Failed", typeof(FailedDlg), "Menu", "Restart", "CheckOut").transform, "SubLevel");
         Dialog("Help", typeof(HelpDlg)).transform.Find("Detail").gameObject.AddComponent<UISpriteAnimation>().atlasFrames = 16;
-        MagnetNoEnough magnet = Script<MagnetNoEnough>(Dialog("MagnetNoEnough", typeof(MagnetNoEnough), "Close"));
+        MagnetNoEnough magnet = Dialog("MagnetNoEnough", typeof(MagnetNoEnough), "Close").GetComponent<MagnetNoEnough>();
         magnet.magnetModel1 = magnet.transform.Find("EffectCamera/Models/Model1");
         magnet.magnetModel2 = magnet.transform.Find("EffectCamera/Models/Model2");
         magnet.magnetModel3 = magnet.transform.Find("EffectCamera/Models/Model3");
         Digits(magnet.transform, "Buy1/GoldNum1", "Buy2/GoldNum2", "Buy3/GoldNum3");
-        ShieldNoEnough shield = Script<ShieldNoEnough>(Dialog("ShieldNoEnough", typeof(ShieldNoEnough), "Close"));
+        ShieldNoEnough shield = Dialog("ShieldNoEnough", typeof(ShieldNoEnough), "Close").GetComponent<ShieldNoEnough>();
         shield.shieldModel1 = shield.transform.Find("EffectCamera/Models/Model1");
         shield.shieldModel2 = shield.transform.Find("EffectCamera/Models/Model2");
         shield.shieldModel3 = shield.transform.Find("EffectCamera/Models/Model3");
@@ -294,7 +291,7 @@ public static class SceneTable
         Dialog("ReviewDlg", typeof(ReviewDlg), "Yes", "No");
         Dialog("AllHelp", typeof(AllHelp), "Left", "Right", "Close").transform.Find("Detail").gameObject.AddComponent<UISpriteAnimation>().atlasFrames = 16;
         // The secret car is drawn by an effect camera over a dimmed backdrop.
-        SecretCarDlg secretCar = Script<SecretCarDlg>(Dialog("SecretCarDlg", typeof(SecretCarDlg), "Buy", "Close"));
+        SecretCarDlg secretCar = Dialog("SecretCarDlg", typeof(SecretCarDlg), "Buy", "Close").GetComponent<SecretCarDlg>();
         secretCar.secretCarTrans = secretCar.transform.Find("EffectCamera/SecretCar");
         secretCar.bg = Add<UISprite>(Anchor("Popup").Find("Popup"), "Backdrop");
         secretCar.bg.gameObject.SetActive(false);
