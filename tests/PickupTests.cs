@@ -49,7 +49,7 @@ public class PickupTests
     });
 
     [Fact]
-    public void Tomato_and_balloon_pickups_splash_the_screen_and_a_banana_makes_the_car_dizzy() => Isolated.Run(() =>
+    public void Tomato_and_balloon_pickups_splash_the_screen() => Isolated.Run(() =>
     {
         Race.Start(0, 1);
         Race.To(330);
