@@ -144,7 +144,7 @@ namespace UnityEngine
                 if (a.rigidbody == null) continue;
                 foreach (Collider b in all)
                 {
-                    if (a == b || a.transform.root == b.transform.root && a.gameObject == b.gameObject) continue;
+                    if (a.gameObject == b.gameObject) continue;
                     if (b.rigidbody != null && b.GetHashCode() < a.GetHashCode()) continue;
                     if (!a.bounds.Intersects(b.bounds)) continue;
                     var pair = Tuple.Create(a, b);
