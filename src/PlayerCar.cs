@@ -1763,6 +1763,7 @@ public class PlayerCar : MonoBehaviour
 	public void eatMagnet()
 	{
 		useMagnet();
+		GameUI.instance.useMagnet();
 	}
 
 	/// <summary>

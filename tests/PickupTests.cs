@@ -104,5 +104,6 @@ public class PickupTests
         Race.Until(() => PlayerCar.magnetState, 10);
         Assert.Equal(stock, LocalDB.magnetCount);
         Assert.True(Play.Active("Car/Magnet"));
+        Assert.Equal(Color.gray, Play.At("Magnet/Bg").GetComponent<UISprite>().color);
     });
 }

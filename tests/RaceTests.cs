@@ -132,6 +132,21 @@ public class RaceTests
     });
 
     [Fact]
+    public void Blocks_on_the_track_take_the_lives_and_a_box_pays_until_the_revive_then_the_failed_dialog() => Isolated.Run(() =>
+    {
+        Race.Start(0, 8);
+        Play.Do("tilt 0 0.3 0");
+        Race.To(200);
+        Assert.Equal(2, GameUI.life);
+        Play.Do("tilt 0 -0.3 0");
+        Race.To(335);
+        Assert.Contains("label \"+100\"", Play.Show("GameUI"));
+        Race.Until(() => ReviveDlg.isShow, 30);
+        Play.Do("click Close", "wait 1");
+        Assert.True(Play.Active("Failed"));
+    });
+
+    [Fact]
     public void Closing_the_revive_offer_fails_the_run_and_Menu_returns_to_the_level_select() => Isolated.Run(() =>
     {
         Race.Start(0, 1);

@@ -59,7 +59,7 @@ namespace UnityEngine
 
         static GameObject Prefab(JsonElement e, Transform parent)
         {
-            GameObject go = new GameObject(e.GetProperty("name").GetString(), false) { placeholder = true, asset = true };
+            GameObject go = new GameObject(e.GetProperty("name").GetString(), false) { asset = true };
             JsonElement v;
             if (e.TryGetProperty("layer", out v)) go.layer = LayerMask.NameToLayer(v.GetString());
             if (e.TryGetProperty("active", out v)) go.activeSelfFlag = v.GetBoolean();
