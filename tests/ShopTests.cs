@@ -41,6 +41,22 @@ public class ShopTests
     });
 
     [Fact]
+    public void The_shop_opened_with_the_secret_car_owned_browses_all_six_cars() => Isolated.Run(() =>
+    {
+        LocalDB.Init();
+        LocalDB.updateSecretCar(true);
+        Play.Start("Shop");
+        Play.Do("wait 2", "click LeftSign", "wait 1");
+        UISpriteAnimation car = Play.At("Skill1/Detail").GetComponent<UISpriteAnimation>();
+        Assert.Equal(5, car.currentFrame);
+        Assert.True(Play.Active("CenterSign/SelectSign") && !Play.Active("CarGoldBuy"));
+        for (int i = 0; i < 5; i++) Play.Do("click RightSign", "wait 1");
+        Assert.Equal(4, car.currentFrame);
+        Play.Do("click RightSign", "wait 1");
+        Assert.Equal(5, car.currentFrame);
+    });
+
+    [Fact]
     public void A_car_beyond_the_gold_asks_the_billing_which_answers_unpaid() => Isolated.Run(() =>
     {
         Play.Start("Shop");

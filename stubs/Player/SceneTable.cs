@@ -232,13 +232,14 @@ public static class SceneTable
             "WeaponUpgrade/UpgradeBtn/GoldNum", "WeaponGoldBuy/GoldNum", "PropContent/Magnet/MagnetBuy/GoldNum",
             "PropContent/Shield/ShieldBuy/GoldNum", "PropContent/SlotBox/BoxBuy/GoldNum");
         Buttons(t.Find("ShowAllBtn"), "Box");
-        // The carousel: each car and weapon stands in a slot of its own position, angle and scale.
-        for (int i = 0; i < Global.TOTAL_CAR; i++)
-            shop.cars.Add(Add<AutoRotate>(At(shop.carContent.transform.Find("Car" + i), (i - 1) * 200, 0, 0), ""));
+        // The carousel: each car and weapon stands in a slot of its own position, angle and scale;
+        // five cars, and the secret car (car 5) in a sixth slot once Shop.Start adds it.
+        for (int i = 0; i < 5; i++)
+            shop.cars.Add(Add<AutoRotate>(At(shop.carContent.transform.Find("Car" + i), (i - 2) * 200, 0, 0), ""));
         shop.weapons = new AutoRotate[5];
         for (int i = 0; i < 5; i++)
             shop.weapons[i] = Add<AutoRotate>(At(shop.weaponContent.transform.Find("Weapon" + i), (i - 2) * 200, 0, 0), "");
-        shop.secretCar = t.Find("SecretCar");
+        shop.secretCar = At(t.Find("SecretCar"), 600, 0, 0);
         shop.secretCar.gameObject.AddComponent<AutoRotate>();
         ShopDialogs();
     }
