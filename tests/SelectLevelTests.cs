@@ -37,6 +37,15 @@ public class SelectLevelTests
     });
 
     [Fact]
+    public void A_level_tapped_after_a_swipe_there_and_back_opens_the_shop() => Isolated.Run(() =>
+    {
+        Play.Start("SelectLevel");
+        Play.Do("wait 2", "press 600 240", "move 300 240", "release 300 240", "wait 1",
+            "press 300 240", "move 600 240", "release 600 240", "wait 1", "click 0_0", "wait 2");
+        Assert.Equal("Shop", Application.loadedLevelName);
+    });
+
+    [Fact]
     public void A_locked_page_shows_the_stars_it_needs_and_its_levels_cannot_be_picked() => Isolated.Run(() =>
     {
         LocalDB.updateMaxBigLevel(1);

@@ -68,6 +68,17 @@ public class ShopTests
     });
 
     [Fact]
+    public void A_purchase_is_saved_when_the_input_ends_and_the_game_quits() => Isolated.Run(() =>
+    {
+        LocalDB.Init();
+        LocalDB.gold = 1500;
+        Engine.Output = line => { };
+        System.Console.SetIn(new System.IO.StringReader("wait 2\nclick PropBtn\nwait 0.5\nclick MagnetBuy\n"));
+        Program.Main(new[] { "Shop" });
+        Assert.Contains("magnet=i:2", System.IO.File.ReadAllText(PlayerPrefs.File));
+    });
+
+    [Fact]
     public void Weapons_are_bought_selected_and_upgraded_by_level_price() => Isolated.Run(() =>
     {
         LocalDB.Init();

@@ -100,12 +100,17 @@ public static class Player
         return null;
     }
 
-    /// <summary>A tap: lastHit is the object; OnClick goes to it, or up its parents to the first
-    /// script that handles it, as the button wiring of the scene would send it.</summary>
+    /// <summary>A tap: the finger pressed on the object's screen point, and a frame later lifted
+    /// there; lastHit is the object; OnClick goes to it, or up its parents to the first script
+    /// that handles it, as the button wiring of the scene would send it.</summary>
     public static void Click(string name)
     {
         Transform t = Find(name);
         if (t == null) throw new ArgumentException("no active object " + name);
+        Vector3 point = ScreenPoint(t);
+        Input.MouseDown(point);
+        Engine.Frame();
+        Input.MouseUp(point);
         UICamera.lastHit = new RaycastHit(t, Vector3.back);
         for (Transform p = t; p != null; p = p.parent)
             foreach (MonoBehaviour b in p.gameObject.GetComponents<MonoBehaviour>())
@@ -115,6 +120,19 @@ public static class Player
                     return;
                 }
         Engine.Output("[click] nothing handles " + name);
+    }
+
+    /// <summary>Where the object shows on the screen of the camera above it (its UI camera), or
+    /// of the main camera: the inverse of the stand-in camera's orthographic ray.</summary>
+    static Vector3 ScreenPoint(Transform t)
+    {
+        Camera cam = Camera.mainCamera;
+        for (Transform p = t; p != null; p = p.parent)
+            if (p.gameObject.GetComponents<Camera>().Length > 0) { cam = p.gameObject.GetComponents<Camera>()[0]; break; }
+        if (cam == null) return new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
+        float k = cam.orthographicSize * 2 / Screen.height;
+        Vector3 local = Quaternion.Inverse(cam.transform.rotation) * (t.position - cam.transform.position);
+        return new Vector3(local.x / k + Screen.width / 2f, local.y / k + Screen.height / 2f, 0);
     }
 
     static bool Handles(MonoBehaviour b)

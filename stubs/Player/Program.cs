@@ -19,6 +19,8 @@ public static class Program
                 Console.WriteLine("? " + e.Message);
             }
         }
+        // The end of the input ends the game, as quit does.
+        if (!Engine.QuitRequested) Application.Quit();
         return 0;
     }
 }

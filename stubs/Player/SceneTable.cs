@@ -155,11 +155,12 @@ public static class SceneTable
         Dialog("GiftDlg", typeof(GiftDlg), "Buy", "Cancel");
     }
 
-    /// <summary>The music and sound sliders of a dialog, each a 300 wide bar.</summary>
+    /// <summary>The music and sound sliders of a dialog, each a 300 wide bar, clear of the buttons
+    /// at its centre.</summary>
     static void Bars(GameObject dialog)
     {
         foreach (string bar in new[] { "MusicBar", "SoundBar" })
-            Box(At(Add<UISlider>(dialog.transform, bar).transform, 0, bar == "MusicBar" ? 60 : -20, 0), 300, 40);
+            Box(At(Add<UISlider>(dialog.transform, bar).transform, 0, bar == "MusicBar" ? 60 : -60, 0), 300, 40);
     }
 
     static void SettingDialog()
@@ -204,7 +205,11 @@ public static class SceneTable
     static void SelectLevel()
     {
         SelectLevel select = Add<SelectLevel>(Anchor("UIRoot"), "SelectLevel");
-        Buttons(select.transform, "Back", "Shop");
+        // The buttons stand outside the strip that a press starts to drag.
+        At(select.transform.Find("Back"), -340, 200, 0);
+        At(select.transform.Find("Shop"), 340, 200, 0);
+        At(select.transform.Find("Left"), -380, 0, 0);
+        At(select.transform.Find("Right"), 380, 0, 0);
         // The three pages' 3D scenes, 20 apart in z, and the strip the level items scroll on.
         GameObject scenes = Root("Scenes");
         select.scenes = scenes.transform;

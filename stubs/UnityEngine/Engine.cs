@@ -270,6 +270,7 @@ namespace UnityEngine
             foreach (GameObject r in Engine.Roots())
                 foreach (Transform t in r.transform.Descendants(true))
                     t.gameObject.SendMessage("OnApplicationQuit");
+            PlayerPrefs.Save();
             Engine.QuitRequested = true;
             Engine.Output("[quit]");
         }
