@@ -268,7 +268,7 @@ public class GameUI : BaseUI {
 				CommonUtil.SetActiveRecursively(stateProgress, false);
 			} else {
 				// The 3 is the full length of the bar in seconds. resetProgress starts from
-				// TOOL_STATE_TIME minus 0.2, so the bar reaches full width only if that value is
+				// TOOL_LAST_TIME minus 0.2, so the bar reaches full width only if that value is
 				// 3.2.
 				float scl = progressTime / 3;
 				Vector3 tarScale = progressBar.localScale;

@@ -178,7 +178,7 @@ public class GameUIMediator : Mediator
                 break;
 
             case Notifications.SHOW_COMPLETE_BTNS:
-                // SHOW_NEXTBTN is sent by GiftDlg when the player cancels a gift that was opened
+                // SHOW_COMPLETE_BTNS is sent by GiftDlg when the player cancels a gift that was opened
                 // from the slot dialog.
                 complete.showBtns();
                 break;
@@ -204,7 +204,7 @@ public class GameUIMediator : Mediator
 
             case Notifications.SHOW_GOLD_NO_ENOUGH:
                 // The body is the notification id to send again if the player declines, as
-                // MagnetNoEnough.buy sends SHOW_MAGNET_NOT_ENOUGH.
+                // MagnetNoEnough.buy sends SHOW_MAGNET_NO_ENOUGH.
                 goldNoEnough.Show((int)body);
                 break;
 

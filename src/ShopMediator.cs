@@ -67,7 +67,7 @@ public class ShopMediator : Mediator
 				break;
 			case Notifications.SHOW_GOLD_NO_ENOUGH:
 				// A null body becomes -1. Otherwise the body must be an int, such as the
-				// SLOT_FINISH value that SlotDlg sends.
+				// -1 that SlotDlg sends in the shop.
 				goldNoEnough.Show(body == null ? -1 : (int)body);
 				break;
 			case Notifications.SHOW_SLOT:

@@ -82,7 +82,7 @@ public class PickupTests
     });
 
     [Fact]
-    public void A_help_trigger_pauses_on_its_help_which_closes_by_a_tap_or_after_5_s() => Isolated.Run(() =>
+    public void A_help_trigger_pauses_on_its_help_which_closes_by_a_tap() => Isolated.Run(() =>
     {
         Race.Start(0, 5);
         Race.Until(() => HelpDlg.curHelpId == 2, 10);

@@ -5,18 +5,6 @@ using Xunit;
 public class PropTests
 {
     [Fact]
-    public void The_magnet_and_shield_buttons_use_one_from_stock() => Isolated.Run(() =>
-    {
-        Race.Start(0, 1);
-        Play.Do("click Magnet", "click Shield");
-        Assert.True(PlayerCar.magnetState && PlayerCar.shieldState);
-        Assert.Equal(0, LocalDB.magnetCount);
-        Assert.Equal(0, PlayerPrefs.GetInt("shield", 1));
-        Assert.Equal("X0", Play.At("Magnet/Num").GetComponent<UILabel>().text);
-        Assert.Equal("0X", Play.At("Shield/Num").GetComponent<UILabel>().text);
-    });
-
-    [Fact]
     public void With_no_magnets_left_the_magnet_shop_opens_and_sells_for_gold() => Isolated.Run(() =>
     {
         LocalDB.Init();

@@ -61,6 +61,7 @@ public class RaceTests
         Play.Do("tilt 0 0.3 0", "wait 0.5", "click Magnet");
         Assert.True(PlayerCar.magnetState);
         Assert.Equal(0, LocalDB.magnetCount);
+        Assert.Equal("X0", Label("Magnet/Num"));
         int sugar = GameUI.curSugar;
         Race.To(300);
         Assert.True(GameUI.curSugar > sugar);
@@ -87,6 +88,7 @@ public class RaceTests
         Play.Do("click Shield", "tilt 0 -0.3 0");
         Assert.True(PlayerCar.shieldState);
         Assert.Equal(0, LocalDB.shieldCount);
+        Assert.Equal("0X", Label("Shield/Num"));
         Race.To(220);
         Assert.Equal(3, GameUI.life);
         Assert.False(PlayerCar.shieldState);

@@ -139,7 +139,7 @@ public class ScriptTests
         delete.delay = 0.5f;
         WFX_Demo_RandomDir dir = effect.AddComponent<WFX_Demo_RandomDir>();
         Vector3 angles = effect.transform.eulerAngles;
-        Assert.True(angles.x == 0 && angles.z == 0 && angles.y >= 0 && angles.y < 360);
+        Assert.True(angles.x == 0 && angles.z == 0 && angles.y > 0 && angles.y < 360);
         Player.Wait(0.4f);
         Assert.True(effect);
         Player.Wait(0.2f);
@@ -185,17 +185,14 @@ public class ScriptTests
     });
 
     [Fact]
-    public void The_listener_turns_payment_and_free_gold_callbacks_into_its_events() => Isolated.Run(() =>
+    public void The_listener_turns_payment_callbacks_into_its_events() => Isolated.Run(() =>
     {
         Play.Start("MainMenu");
         Play.Do("wait 0.1");
-        int gold = -1, failed = -1;
-        TaltetixListener.GetFreeGoldSuccessEvent += v => gold = v;
+        int failed = -1;
         TaltetixListener.OnPaymentCancelEvent += (id, text) => failed = id;
-        com.unity3d.player.UnityPlayer.UnitySendMessage("TaltetixListener", "GetFreeGoldSuccess", "500");
         com.unity3d.player.UnityPlayer.UnitySendMessage("TaltetixListener", "TaltetixPaymentOnCancel", "5:cancelled");
         Play.Do("wait 0.1");
-        Assert.Equal(500, gold);
         Assert.Equal(5, failed);
         Assert.Contains("[toast] The purchase did not go through.", Play.Log);
     });

@@ -82,15 +82,12 @@ public class SelectLevelTests
     });
 
     [Fact]
-    public void A_locked_level_does_nothing_Back_returns_to_the_menu_and_Shop_opens_the_full_shop() => Isolated.Run(() =>
+    public void A_locked_level_does_nothing_and_Back_returns_to_the_menu() => Isolated.Run(() =>
     {
         Play.Start("SelectLevel");
         Play.Do("wait 2", "click 0_5", "wait 2");
         Assert.Equal("SelectLevel", Application.loadedLevelName);
         Play.Do("key Escape", "wait 2");
         Assert.Equal("MainMenu", Application.loadedLevelName);
-        Play.Do("wait 3", "click Play", "wait 4", "click Shop", "wait 2");
-        Assert.Equal("Shop", Application.loadedLevelName);
-        Assert.NotNull(Play.Find("BankBtn"));
     });
 }

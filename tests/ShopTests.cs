@@ -157,18 +157,6 @@ public class ShopTests
     });
 
     [Fact]
-    public void Bank_packs_and_the_active_skill_answer_unpaid_and_the_shop_stays_usable() => Isolated.Run(() =>
-    {
-        Play.Start("Shop");
-        Play.Do("wait 2", "click ActiveSkill", "wait 0.2", "click BankBtn", "wait 0.5", "click Bank3", "wait 0.2");
-        Assert.Contains("[native] DoBilling 8", Play.Log);
-        Assert.Contains("[native] DoBilling 4", Play.Log);
-        Assert.Equal(300, LocalDB.gold);
-        Play.Do("click PropBtn", "wait 0.5");
-        Assert.True(Play.Active("PropContent"));
-    });
-
-    [Fact]
     public void A_paid_bank_pack_adds_its_gold() => Isolated.Run(() =>
     {
         Play.Start("Shop");

@@ -54,11 +54,10 @@ public class UISprite : UIWidget
 }
 
 /// <summary>The project's sprite animation: frames advance with time while playing; the frames are
-/// the atlas sprites named by the prefix (atlasFrames of them, the atlas being blank).</summary>
+/// the atlas sprites named by their number (atlasFrames of them, the atlas being blank).</summary>
 [RequireComponent(typeof(UISprite))]
 public class UISpriteAnimation : MonoBehaviour
 {
-    public string namePrefix = "";
     public int atlasFrames;
     public bool loop { get; set; } = true;
     public int framesPerSecond { get; set; } = 30;
@@ -82,7 +81,7 @@ public class UISpriteAnimation : MonoBehaviour
     void Apply()
     {
         UISprite sprite = GetComponent<UISprite>();
-        if (sprite != null) sprite.spriteName = namePrefix + frame;
+        if (sprite != null) sprite.spriteName = frame.ToString();
     }
 
     void Update()

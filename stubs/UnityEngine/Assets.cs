@@ -152,9 +152,6 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Forgets the values in memory so the next read takes the file again.</summary>
-        public static void Reload() { values = null; }
-
         static string Get(string key, string type)
         {
             string v;

@@ -211,7 +211,7 @@ namespace UnityEngine
             {
                 bool standIn = type.Assembly == typeof(Engine).Assembly || type.Assembly.GetName().Name == "Plugins";
                 foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if ((f.IsPublic || standIn) && !f.IsInitOnly && (f.Attributes & FieldAttributes.NotSerialized) == 0)
+                    if ((f.IsPublic || standIn) && !f.IsInitOnly)
                         f.SetValue(to, Remap(f.GetValue(from), map));
             }
         }
@@ -276,7 +276,7 @@ namespace UnityEngine
         }
     }
 
-    public enum SystemLanguage { Chinese, ChineseSimplified, English }
+    public enum SystemLanguage { English }
 
     public static class Debug
     {

@@ -6,7 +6,7 @@ namespace NorvaDex.Patterns {
     /// Binds one screen to the notifications it lists. The name is the class name, so registering
     /// a second mediator of the same class replaces the first.
     /// </summary>
-    public class Mediator : INotifier {
+    public class Mediator {
         public virtual string MediatorName {
             get { return GetType().Name; }
         }

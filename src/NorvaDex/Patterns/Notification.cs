@@ -3,10 +3,9 @@ using NorvaDex.Interfaces;
 
 namespace NorvaDex.Patterns {
     public class Notification : INotification {
-        public Notification(int name, object body = null, Action action = null) {
+        public Notification(int name, object body = null) {
             Name = name;
             Body = body;
-            Action = action;
         }
 
         public int Name { get; private set; }
