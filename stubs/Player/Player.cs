@@ -126,9 +126,9 @@ public static class Player
     /// of the main camera: the inverse of the stand-in camera's orthographic ray.</summary>
     static Vector3 ScreenPoint(Transform t)
     {
-        Camera cam = Camera.mainCamera;
-        for (Transform p = t; p != null; p = p.parent)
-            if (p.gameObject.GetComponents<Camera>().Length > 0) { cam = p.gameObject.GetComponents<Camera>()[0]; break; }
+        Camera cam = null;
+        for (Transform p = t; p != null && cam == null; p = p.parent) cam = p.gameObject.GetComponents<Camera>().FirstOrDefault();
+        if (cam == null) cam = Camera.mainCamera;
         if (cam == null) return new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
         float k = cam.orthographicSize * 2 / Screen.height;
         Vector3 local = Quaternion.Inverse(cam.transform.rotation) * (t.position - cam.transform.position);
