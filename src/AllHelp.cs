@@ -16,14 +16,16 @@ public class AllHelp : BasePopupUI
 
 	private float btnMoveX = 0.6f;
 
-	private void FixedUpdate()
+	private void Update()
 	{
-		// Escape (the Android back key) closes the popup.
+		// Escape (the Android back key) closes the popup; a key counts for one frame.
 		if(Input.GetKeyDown(KeyCode.Escape)){
 			Hide();
-			return;
 		}
+	}
 
+	private void FixedUpdate()
+	{
 		Vector3 lPos = leftBtn.localPosition;
 		Vector3 rPos = rightBtn.localPosition;
 		// The arrows sway 15 units either side of their start, in opposite directions; the

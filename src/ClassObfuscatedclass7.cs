@@ -105,7 +105,8 @@ public class SelectLevel : BaseUI
         NorvaDex.Patterns.Facade.Instance.RegisterMediator(new SelectLevelMediator(this));
     }
 
-    private void FixedUpdate()
+    // A press, a release or a key counts for one frame, so they are read each frame.
+    private void Update()
     {
         if (Input.GetKeyDown(KeyCode.Escape))
         {
@@ -115,13 +116,13 @@ public class SelectLevel : BaseUI
         Vector3 mousePosition = Input.mousePosition;
         if (this.mouseDown)
         {
-            // The per-step delta is previous minus current, so dragging left gives a positive x.
+            // The per-frame delta is previous minus current, so dragging left gives a positive x.
             // setPos moves the strip the other way and adds the delta to scrollDis.
             this.mouseMoveDis = this.mouseDownPos - mousePosition;
             this.mouseDownPos = mousePosition;
             this.setPos(this.mouseMoveDis.x);
 
-            // The release step still applies its last delta before the page snaps.
+            // The release frame still applies its last delta before the page snaps.
             if (Input.GetMouseButtonUp(0))
             {
                 this.mouseDown = false;
@@ -134,11 +135,14 @@ public class SelectLevel : BaseUI
             this.mouseDownPos = mousePosition;
             this.scrollDis = 0f;
         }
+    }
 
-        // mousePosition now holds the left arrow's position. The arrows swing up to 15 units
+    private void FixedUpdate()
+    {
+        // mousePosition holds the left arrow's position. The arrows swing up to 15 units
         // either side of their origins in opposite directions, turning at each limit. At 0.6 per
         // step, a 30-unit swing takes 50 steps.
-        mousePosition = this.leftBtn.localPosition;
+        Vector3 mousePosition = this.leftBtn.localPosition;
         Vector3 localPosition = this.rightBtn.localPosition;
 
         if (mousePosition.x > this.leftOriginX + 15f)

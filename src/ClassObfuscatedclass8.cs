@@ -27,7 +27,8 @@ public class SettingDlg : BasePopupUI
         this.fingerOriginPos = Vector3.zero;
     }
 
-    private void FixedUpdate()
+    // A tap or a key counts for one frame, so they are read each frame.
+    private void Update()
     {
         if (Input.GetMouseButtonDown(0))
         {
@@ -42,7 +43,10 @@ public class SettingDlg : BasePopupUI
         {
             this.Hide();
         }
+    }
 
+    private void FixedUpdate()
+    {
         // In gravity mode the finger is reset and the icon rocks about ±30° at 1° per step.
         // Mathf.DeltaAngle is needed because localEulerAngles reads -5° as 355°.
         if (LocalDB.useGravitySensor)

@@ -248,19 +248,21 @@ public class GameUI : BaseUI {
 		}, true);
 	}
 	
-	void FixedUpdate() {
+	void Update() {
 		//监听ESC键
+		// A key counts for one frame, so it is read each frame.
 		if (Input.GetKeyDown(KeyCode.Escape) || Input.GetKeyDown(KeyCode.Home)) {
-			// The key press is consumed even when a popup or the completion screen blocks the
-			// pause, so the rest of this tick is skipped.
+			// A popup or the completion screen blocks the pause.
 			if (BasePopupUI.HasUIShow() || PlayerCar.showComplete) return;
 			// Pausing is blocked while the forced help mask is showing, so the tutorial pause
 			// cannot be overridden.
 			if (forceHelpBg == null || !CommonUtil.GetActive(forceHelpBg.gameObject)) {
 				Facade.Instance.SendNotification(Notifications.SHOW_PAUSE_DLG);
 			}
-			return;
 		}
+	}
+
+	void FixedUpdate() {
 		if (paused) return;
 		if (progressing) {
 			if (progressTime < 0) {

@@ -63,7 +63,7 @@ public class HelpDlg : BasePopupUI
         tf.localScale = Vector3.zero;
         CommonUtil.SetActiveSelf(icon.gameObject, false);
         // The panel scales up first and the icon afterwards; enabled turns on only at the end, so
-        // FixedUpdate cannot close the popup while the animation is still running.
+        // Update cannot close the popup while the animation is still running.
         tf.scaleTo(0.5f, Vector3.one).setOnCompleteHandler((c) =>
             {
                 icon.transform.localScale = Vector3.zero;
@@ -96,9 +96,9 @@ public class HelpDlg : BasePopupUI
 
     /// <summary>
     /// Closes the popup on a full click (press then release), on Escape, or after more than 5
-    /// seconds.
+    /// seconds. A press, a release or a key counts for one frame, so they are read each frame.
     /// </summary>
-    void FixedUpdate()
+    void Update()
     {
         if (mouseDown)
         {
@@ -120,7 +120,7 @@ public class HelpDlg : BasePopupUI
             Hide();
             return;
         }
-        showTime += Time.fixedDeltaTime;
+        showTime += Time.deltaTime;
         if (Input.GetKeyDown(KeyCode.Escape))
         {
             Hide();

@@ -92,7 +92,8 @@ public class MainMenu : BaseUI {
         enabled = false;
     }
 
-    void FixedUpdate() {
+    // A key counts for one frame, so it is read each frame.
+    void Update() {
         if (Input.GetKeyDown(KeyCode.Escape) || Input.GetKeyDown(KeyCode.Home)) {
             if (BasePopupUI.HasUIShow()) {
                 return;

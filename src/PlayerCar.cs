@@ -658,7 +658,9 @@ public class PlayerCar : MonoBehaviour
 		}
 		else if (mouseDown)
 		{
-			if (Input.GetMouseButtonUp(0))
+			// The finger is read as held: a press or a release counts for one frame only, and a
+			// frame may hold no physics step.
+			if (!Input.GetMouseButton(0))
 			{
 				mouseDown = false;
 			}
@@ -686,7 +688,7 @@ public class PlayerCar : MonoBehaviour
 				mouseDownX = Input.mousePosition.x;
 			}
 		}
-		else if (Input.GetMouseButtonDown(0))
+		else if (Input.GetMouseButton(0))
 		{
 			mouseDown = true;
 			mouseDownX = Input.mousePosition.x;

@@ -9,9 +9,9 @@ public class ReviewDlg : BasePopupUI
 {
     private UILabel tip;
     
-	void FixedUpdate()
+	void Update()
     {
-        // Escape counts as declining.
+        // Escape counts as declining; a key counts for one frame, so it is read each frame.
         if (Input.GetKeyDown(KeyCode.Escape))
         {
             Hide();

@@ -319,11 +319,8 @@ public class Shop : MonoBehaviour {
 		curTab = CAR_TAB;
 	}
 	
-	/// <summary>
-	/// The start-game button blinks by moving alpha between 0 and 1.5 at 2 units per second. Values
-	/// above 1 add a hold at full opacity.
-	/// </summary>
-	void FixedUpdate() {
+	void Update() {
+		// A key counts for one frame, so it is read each frame.
 		if (Input.GetKeyDown(KeyCode.Escape)) {
 			// Back is ignored while a popup or the slot dialog is open, so Escape closes those
 			// rather than leaving the shop.
@@ -331,20 +328,26 @@ public class Shop : MonoBehaviour {
 				return;
 			stopBubble(true);
 			NorvaDex.Patterns.Facade.Instance.SendNotification(Notifications.SHOP_BACK);
-		} else {
-			// moveInterval grows every fixed step and is reset by each carousel update. The arrows
-			// compare it against MOVE_INTERVAL.
-			moveInterval += Time.fixedDeltaTime;
-			if (startGameBtn != null) {
-				if (btnShow) {
-					startGameBtn.alpha += Time.fixedDeltaTime*2;
-					if (startGameBtn.alpha > 1.5f)
-						btnShow = false;
-				} else {
-					startGameBtn.alpha -= Time.fixedDeltaTime*2;
-					if (startGameBtn.alpha < 0)
-						btnShow = true;
-				}
+		}
+	}
+
+	/// <summary>
+	/// The start-game button blinks by moving alpha between 0 and 1.5 at 2 units per second. Values
+	/// above 1 add a hold at full opacity.
+	/// </summary>
+	void FixedUpdate() {
+		// moveInterval grows every fixed step and is reset by each carousel update. The arrows
+		// compare it against MOVE_INTERVAL.
+		moveInterval += Time.fixedDeltaTime;
+		if (startGameBtn != null) {
+			if (btnShow) {
+				startGameBtn.alpha += Time.fixedDeltaTime*2;
+				if (startGameBtn.alpha > 1.5f)
+					btnShow = false;
+			} else {
+				startGameBtn.alpha -= Time.fixedDeltaTime*2;
+				if (startGameBtn.alpha < 0)
+					btnShow = true;
 			}
 		}
 	}

@@ -37,6 +37,16 @@ public class SelectLevelTests
     });
 
     [Fact]
+    public void Above_the_physics_rate_a_swipe_still_turns_the_page() => Isolated.Run(() =>
+    {
+        Play.Start("SelectLevel");
+        Play.Do("wait 2");
+        Application.targetFrameRate = 120;
+        Play.Do("press 600 240", "move 300 240", "release 300 240", "wait 1");
+        Assert.Equal(1, SelectLevel.curBigLevel);
+    });
+
+    [Fact]
     public void A_level_tapped_after_a_swipe_there_and_back_opens_the_shop() => Isolated.Run(() =>
     {
         Play.Start("SelectLevel");
