@@ -102,7 +102,7 @@ public class MainMenu : BaseUI {
         }
     }
 
-    void OnDestory() {
+    void OnDestroy() {
         LocalDB.save();
     }
 

@@ -62,6 +62,8 @@ public class MenuTests
         Play.Do("click Setting", "wait 1", "press 10 10", "release 10 10", "wait 0.5");
         Assert.Null(Play.Find("MusicBar"));
         Assert.Equal(0.1f, PlayerPrefs.GetFloat("music", 1), 2);
+        Engine.LoadScene("SelectLevel");
+        Assert.Contains("music=f:", System.IO.File.ReadAllText(PlayerPrefs.File));
     });
 
     [Fact]
