@@ -880,10 +880,11 @@ public class PlayerCar : MonoBehaviour
 			curScene = found;
 		}
 		Vector3 up = trans.TransformDirection(Vector3.up);
-		// The line from one unit above the car to the camera finds blocking geometry on cubeLayer.
-		// Blocking bodies with _TintColor fade to 40% alpha, and one at a time is restored.
+		// The line from one unit above the car to the camera finds blocking geometry on cubeLayer
+		// (a layer index, so the mask is its bit). Blocking bodies with _TintColor fade to 40%
+		// alpha, and one at a time is restored.
 		position.y += up.y;
-		if (Physics.Linecast(position, camTrans.position, out hit, cubeLayer))
+		if (Physics.Linecast(position, camTrans.position, out hit, 1 << cubeLayer))
 		{
 			Transform hitTrans = hit.transform;
 			if (hitTrans.name.Equals("Body"))

@@ -26,6 +26,23 @@ public class RaceTests
     });
 
     [Fact]
+    public void A_cube_between_the_car_and_the_camera_fades_until_it_is_out_of_the_way() => Isolated.Run(() =>
+    {
+        Race.Start(0, 1);
+        GameObject body = new GameObject("Body");
+        body.layer = LayerMask.NameToLayer("Cube");
+        body.AddComponent<BoxCollider>();
+        Material material = body.AddComponent<MeshRenderer>().material;
+        body.transform.localScale = new Vector3(4, 4, 4);
+        body.transform.position = (Race.Car.position + Camera.mainCamera.transform.position) / 2;
+        Play.Do("wait 0.05");
+        Assert.Equal(0.4f, material.GetColor("_TintColor").a, 3);
+        body.transform.position += Vector3.up * 100;
+        Play.Do("wait 0.05");
+        Assert.Equal(1f, material.GetColor("_TintColor").a, 3);
+    });
+
+    [Fact]
     public void A_tilt_steers_in_gravity_mode_within_the_road() => Isolated.Run(() =>
     {
         Race.Start(0, 1);
