@@ -44,7 +44,8 @@ public class ExportInfo : MonoBehaviour
 		// CreateText overwrites any earlier export for this level and type.
 		sw = File.CreateText(path); 
 		
-		// One slot per direct child, in hierarchy order; grandchildren are not exported.
+		// One slot per direct child, in hierarchy order; grandchildren are not exported, nor a
+		// child that builds no record.
 		BaseInfo[] infos = new BaseInfo[count];
 		Transform child = null;
 		
@@ -87,6 +88,7 @@ public class ExportInfo : MonoBehaviour
 				info = new BaseInfo(helpName, pos.x, pos.y, pos.z);
 			}
 			else{
+				info = null;
 				item = child.GetComponent<Item>();
 				if(item != null){
 					rot = child.eulerAngles;
@@ -94,14 +96,13 @@ public class ExportInfo : MonoBehaviour
 				}
 			}
 			
-			// A child on another layer without an Item stores whatever info the previous child
-			// built, or null if none came before.
+			// A child on another layer without an Item stores null, which is left out below.
 			infos[i] = info;
 		}
 		
 		// LitJson writes a whole float without a fraction; the loader reads every number but the
 		// id as a double, so whole values get their ".0" back.
-		string str = System.Text.RegularExpressions.Regex.Replace(LitJson.JsonMapper.ToJson(infos), "(\"(?:x|y|z|aX|aY|aZ)\":-?\\d+)(?=[,}])", "$1.0");
+		string str = System.Text.RegularExpressions.Regex.Replace(LitJson.JsonMapper.ToJson(Array.FindAll(infos, x => x != null)), "(\"(?:x|y|z|aX|aY|aZ)\":-?\\d+)(?=[,}])", "$1.0");
 		
 		sw.WriteLine(str);
 		sw.Close();

@@ -40,6 +40,8 @@ public class ScriptTests
                     child.transform.position = new Vector3(k == 1 ? 12 : 0, 0, i * 80 + (k == 2 ? 30 : 0));
                     if (k == 1) child.transform.eulerAngles = new Vector3(0, 90, 0);
                 }
+                // A prop without an Item, which makes no record.
+                if (k == 2) new GameObject("Sign_3") { layer = LayerMask.NameToLayer("Prop") }.transform.parent = root.transform;
             }
             return true;
         };
