@@ -14,8 +14,8 @@ public class TaltetixListener : MonoBehaviour
 	/// </summary>
 	private static TaltetixListener _instance;
     /// <summary>
-    /// Assigned only when the Instance getter creates the object itself. A listener found in the
-    /// scene leaves it unset.
+    /// Assigned by the Instance getter when it creates the object itself, and by Awake for a
+    /// listener placed in the scene.
     /// </summary>
     private static TaltetixFacade taltetixFacade;
     /*************************支付回调******************/
@@ -101,6 +101,7 @@ public class TaltetixListener : MonoBehaviour
 
     void Awake()
     {
+        taltetixFacade = TaltetixFacade.Instance;
         // Loads settings so isPaymentOn is known. Repeated calls reuse the first load.
         TaltetixConf.Init();
         if (TaltetixConf.isPaymentOn)

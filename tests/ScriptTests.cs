@@ -187,6 +187,16 @@ public class ScriptTests
     });
 
     [Fact]
+    public void A_listener_placed_in_a_scene_wakes_with_its_facade() => Isolated.Run(() =>
+    {
+        Engine.Reset();
+        System.Text.StringBuilder log = new System.Text.StringBuilder();
+        Engine.Output = line => log.AppendLine(line);
+        new GameObject("TaltetixListener").AddComponent<TaltetixListener>();
+        Assert.DoesNotContain("[exception]", log.ToString());
+    });
+
+    [Fact]
     public void The_listener_turns_payment_callbacks_into_its_events() => Isolated.Run(() =>
     {
         Play.Start("MainMenu");
