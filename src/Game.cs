@@ -57,6 +57,7 @@ public class Game : MonoBehaviour
 	private float camOriginY;                  //摄影机初始的Y坐标
 	//结束场景的偏移
 	public static bool camComplete = true;
+	private bool resumeAfterRise;              // resume was asked for while the pause raised the camera
 	public static float endSceneZ = 0;
 	public static float endSceneHalf = 0f;
 	public static float levelTotalDis = 0;
@@ -546,6 +547,7 @@ public class Game : MonoBehaviour
 		PlayerCar.paused = true;
 		GameUI.paused = true;
 		enabled = false;
+		resumeAfterRise = false;
 
 		// The camera rises only when no camera tween is running, it is not already up, and the car
 		// is ready; camComplete guards against overlapping pause and resume tweens.
@@ -563,6 +565,7 @@ public class Game : MonoBehaviour
 			camTrans.positionTo(0.5f, cag_p).setOnCompleteHandler(a => {
 				camUped = true;
 				camComplete = true;
+				if(resumeAfterRise) resume();
 			});
 		}
 	}
@@ -590,6 +593,11 @@ public class Game : MonoBehaviour
 				camComplete = true;
 				enabled = true;
 			});
+		}
+		else if(!camComplete && !camUped)
+		{
+			// The camera is still rising: once it is up, it is lowered and then play resumes.
+			resumeAfterRise = true;
 		}
 		else
 		{

@@ -36,6 +36,10 @@ public class PropTests
         float z = Race.Car.position.z;
         Play.Do("click Close", "wait 1");
         Assert.True(Race.Car.position.z > z);
+        float tilt = Camera.mainCamera.transform.eulerAngles.x;
+        Play.Do("click Shield", "click Close", "wait 2");
+        Assert.Equal(tilt, Camera.mainCamera.transform.eulerAngles.x, 1);
+        Assert.True(Race.Car.position.z > z + 10);
     });
 
     [Fact]
