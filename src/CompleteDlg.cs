@@ -113,8 +113,9 @@ public class CompleteDlg : BasePopupUI
                 }
                 // totalDis is half the per-step share of the others, so the total keeps counting
                 // about twice as long and finishes last; the other parts are clamped to their
-                // exact values once they pass their end.
-                totalEnd = (int)(totalEnd + totalDis);
+                // exact values once they pass their end. Rounding up keeps a total under one
+                // per step counting too.
+                totalEnd = Mathf.CeilToInt(totalEnd + totalDis);
                 totalLabel.text = totalEnd.ToString();
             }
             else
