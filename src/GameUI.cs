@@ -577,11 +577,10 @@ public class GameUI : BaseUI {
 			if (curSugar >= totalSugar) {
 				s = Global.TOTAL_SUGAR_SCORE;
 			}
-			// The star ratio compares score plus life bonus plus candy bonus against distance
-			// score plus twice TOTAL_SUGAR_SCORE, so the denominator uses the candy total in place
-			// of the life total. For example, with a total distance of 1000, a distance score of 1
-			// and a candy total of 500, the ratio is divided by 2000.
-			starRatio = (score + life*everyLifeScore + s)/(levelTotalDis*Global.EVERY_DISTANCE_SCORE + Global.TOTAL_SUGAR_SCORE + Global.TOTAL_SUGAR_SCORE);
+			// The star ratio compares score plus life bonus plus candy bonus against their most:
+			// the whole distance's score plus the life total and the candy total. For example,
+			// with a total distance of 1000 it is divided by 3000 + 30000 + 30000.
+			starRatio = (score + life*everyLifeScore + s)/(levelTotalDis*Global.EVERY_DISTANCE_SCORE + Global.TOTAL_LIFE_SCORE + Global.TOTAL_SUGAR_SCORE);
 			if (starRatio > 1) {
 				starRatio = 1;
 			}
