@@ -390,10 +390,14 @@ public sealed class TaltetixFacade{
         {
             if(onComplete != null)
             {
-                // Removing before adding keeps repeated loads from subscribing the same delegate
-                // twice. The handler stays subscribed after completion.
-                TaltetixListener.OnLoadAchievementsCompleteEvent -= onComplete;
-                TaltetixListener.OnLoadAchievementsCompleteEvent += onComplete;
+                // The handler answers this load only: it unsubscribes itself when the result comes.
+                Action<string> onResult = null;
+                onResult = (data) =>
+                {
+                    TaltetixListener.OnLoadAchievementsCompleteEvent -= onResult;
+                    onComplete(data);
+                };//Action
+                TaltetixListener.OnLoadAchievementsCompleteEvent += onResult;
             }
             _class.CallStatic("LoadAchievements");
         }
@@ -585,7 +589,7 @@ public sealed class TaltetixFacade{
         if (_class == null)
             return;
         
-        _class.CallStatic("SubmitDynamic", achievementId, achievementName, dynamic);
+        _class.CallStatic("SubmitAchievement", achievementId, achievementName, dynamic);
     }
 
 
@@ -697,7 +701,7 @@ public sealed class TaltetixFacade{
         if (_class == null)
             return;
 
-        _class.CallStatic("TrackTransaction", TransactionId, orderTotal, tax, cost,
+        _class.CallStatic("TrackTransactionItem", TransactionId, orderTotal, tax, cost,
             ProductSKU , ProductName , price , num , category);
     }
     /** GoogleAnalytics End*/
