@@ -246,7 +246,11 @@ public class ShieldNoEnough : BasePopupUI
             case "Close":
                 SoundManager.PlaySound(0, -1f, false, 0f);
                 this.Hide();
-                Game.instance.resume(true);
+                // As in Show, the game is resumed only when one exists.
+                if (Game.instance != null)
+                {
+                    Game.instance.resume(true);
+                }
                 return;
 
             default:

@@ -87,7 +87,11 @@ public class MagnetNoEnough : BasePopupUI
             case "Close":
                 SoundManager.PlaySound(0);
                 Hide();
-                Game.instance.resume(true);
+                // As in Show, the game is resumed only when one exists.
+                if (Game.instance != null)
+                {
+                    Game.instance.resume(true);
+                }
                 break;
         }
     }
