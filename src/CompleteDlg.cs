@@ -629,8 +629,8 @@ public class CompleteDlg : BasePopupUI
     }
 
     /// <summary>
-    /// Copies of the shown stars fly to one point and hide; star1's copy then grows to 4/3 times
-    /// the count of its scale and signals the end, which lets the buttons follow.
+    /// Copies of the shown stars fly to one point and are destroyed there; star1's copy first grows
+    /// to 4/3 times the count of its scale and signals the end, which lets the buttons follow.
     /// </summary>
     void jumpStar(int starCount)
     {
@@ -661,7 +661,7 @@ public class CompleteDlg : BasePopupUI
             jump2.localPositionTo(0.4f, starJumpPos)
                     .setOnCompleteHandler((t) =>
             {
-                jump2.gameObject.active = false;
+                Destroy(jump2.gameObject);
             });
         }
 
@@ -675,7 +675,7 @@ public class CompleteDlg : BasePopupUI
             jump3.localPositionTo(0.4f, starJumpPos)
                     .setOnCompleteHandler((t) =>
             {
-                    jump3.gameObject.active = false;
+                    Destroy(jump3.gameObject);
             });
         }
 
@@ -689,7 +689,7 @@ public class CompleteDlg : BasePopupUI
         {
                 jump1.scaleTo(0.5f, star1.localScale * 4 / 3 * starCount).setOnCompleteHandler((t) =>
                 {
-                    jump1.gameObject.active = false;
+                    Destroy(jump1.gameObject);
 
                     Facade.Instance.SendNotification(Notifications.SHOW_SLOT, true);
                 });

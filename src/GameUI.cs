@@ -111,6 +111,7 @@ public class GameUI : BaseUI {
 	private bool magnetForceTipped = false;
 	private bool shieldForceTipped = false;
 	private UISpriteAnimation forceHelpTip = null;
+	private Vector3 forceHelpTipScale = Vector3.one;
 	public static GameUI instance = null;
 
 	void Awake() {
@@ -212,6 +213,7 @@ public class GameUI : BaseUI {
 		if (SelectLevel.curBigLevel == 0 && SelectLevel.curSubLevel == 0) {
 			forceHelpTip = tran.Find("ForceHelpTip").GetComponent<UISpriteAnimation>();
 			forceHelpTip.RebuildSpriteList();
+			forceHelpTipScale = forceHelpTip.transform.localScale;
 		} else {
 			Debug.Log("destory forcehelptip, level is " + SelectLevel.curBigLevel + "_" + SelectLevel.curSubLevel);
 			Destroy(tran.Find("ForceHelpTip").gameObject);
@@ -1312,8 +1314,8 @@ public class GameUI : BaseUI {
 	}
 
 	public void showForceHelp(bool isMagnet) {
-		// Forced help is not shown again while the mask is already up. Each call also grows
-		// forceHelpTip by 1.4 without restoring its size.
+		// Forced help is not shown again while the mask is already up. forceHelpTip shows at 1.4
+		// times its own size.
 		if (CommonUtil.GetActive(forceHelpBg.gameObject)) return;
 		CommonUtil.SetActiveSelf(forceHelpBg.gameObject, true);
 		Game.instance.pause(false);
@@ -1324,7 +1326,7 @@ public class GameUI : BaseUI {
 			if (forceHelpTip != null) {
 				CommonUtil.SetActiveSelf(forceHelpTip.gameObject, true);
 				forceHelpTip.gotoAndStop(0);
-				forceHelpTip.transform.localScale *= 1.4f;
+				forceHelpTip.transform.localScale = forceHelpTipScale * 1.4f;
 			}
 			magnetForceTipped = true;
 			// During forced help the counter shows one more than is stocked, because the guided
@@ -1337,7 +1339,7 @@ public class GameUI : BaseUI {
 			if (forceHelpTip != null) {
 				CommonUtil.SetActiveSelf(forceHelpTip.gameObject, true);
 				forceHelpTip.gotoAndStop(1);
-				forceHelpTip.transform.localScale *= 1.4f;
+				forceHelpTip.transform.localScale = forceHelpTipScale * 1.4f;
 			}
 			shieldForceTipped = true;
 			shieldNum.text = LocalDB.shieldCount + 1 + "X";

@@ -111,10 +111,9 @@ public class Item : MonoBehaviour {
 								case ITEM_TYPE.TNT_BOX:
 									item.hited=true;
 									item.crashTime=0f;
-									// This tests this block's partsDir, not the struck box's.
 									// hitCar is false, so the box pieces fly toward the camera
 									// rather than away from it.
-									if(partsDir==null)
+									if(item.partsDir==null)
 										item.initPartsDir(false);
 									break;
 								default:

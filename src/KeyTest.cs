@@ -20,9 +20,8 @@ public class KeyTest : MonoBehaviour {
             if (car != null) {
                 car.transform.position += new Vector3 (-0.2f, 0, 0);
             } else {
-                // Searches for the car again in case it did not exist yet at Start. This throws if
-                // no object named Car is present.
-                car = GameObject.Find (Global.CAR_NAME).GetComponent<PlayerCar> ();
+                // Searches for the car again, as Start does, in case it did not exist yet then.
+                Start ();
             }
         }
 
@@ -30,7 +29,7 @@ public class KeyTest : MonoBehaviour {
             if (car != null) {
                 car.transform.position += new Vector3 (0.2f, 0, 0);
             } else {
-                car = GameObject.Find (Global.CAR_NAME).GetComponent<PlayerCar> ();
+                Start ();
             }
         }
 	}

@@ -540,6 +540,7 @@ public class SlotDlg : BasePopupUI
 			}
 			else
 			{
+				stopBubble(true);
 				Facade.Instance.SendNotification(Notifications.UPDATE_SHOP_PROP_NUM);
 			}
 		}
