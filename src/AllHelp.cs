@@ -18,7 +18,8 @@ public class AllHelp : BasePopupUI
 
 	private void Update()
 	{
-		// Escape (the Android back key) closes the popup; a key counts for one frame.
+		// Escape (the Android back key) closes the popup; a key counts for one frame, so it is
+		// read each frame.
 		if(Input.GetKeyDown(KeyCode.Escape)){
 			Hide();
 		}
