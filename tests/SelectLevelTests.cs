@@ -34,16 +34,10 @@ public class SelectLevelTests
         Assert.Equal(-1600, Play.Find("Levels").localPosition.x, 3);
         Play.Do("click Left", "wait 1");
         Assert.Equal(1, SelectLevel.curBigLevel);
-    });
-
-    [Fact]
-    public void Above_the_physics_rate_a_swipe_still_turns_the_page() => Isolated.Run(() =>
-    {
-        Play.Start("SelectLevel");
-        Play.Do("wait 2");
+        // Above the physics rate, too.
         Application.targetFrameRate = 120;
-        Play.Do("press 600 240", "move 300 240", "release 300 240", "wait 1");
-        Assert.Equal(1, SelectLevel.curBigLevel);
+        Play.Do("press 300 240", "move 600 240", "release 600 240", "wait 1");
+        Assert.Equal(0, SelectLevel.curBigLevel);
     });
 
     [Fact]
