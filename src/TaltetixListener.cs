@@ -14,8 +14,7 @@ public class TaltetixListener : MonoBehaviour
 	/// </summary>
 	private static TaltetixListener _instance;
     /// <summary>
-    /// Assigned by the Instance getter when it creates the object itself, and by Awake for a
-    /// listener placed in the scene.
+    /// Assigned by Awake, for a listener the Instance getter creates and one placed in the scene.
     /// </summary>
     private static TaltetixFacade taltetixFacade;
     /*************************支付回调******************/
@@ -54,9 +53,6 @@ public class TaltetixListener : MonoBehaviour
                 {
                     // The container's name is also the object name the native callbacks address.
                     GameObject container = new GameObject("TaltetixListener");
-                    // Assigned before AddComponent because AddComponent runs Awake immediately,
-                    // and Awake uses this field.
-                    taltetixFacade = TaltetixFacade.Instance;
                     _instance = container.AddComponent<TaltetixListener>();
                     
                     // Survives scene loads so callbacks keep a receiver.

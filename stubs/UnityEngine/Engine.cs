@@ -312,7 +312,7 @@ namespace UnityEngine
     {
         static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
         static bool mouseDown, mouseUp;
-        internal static bool mouseHeld;
+        static bool mouseHeld;
 
         public static Vector3 acceleration { get; set; }
         public static Vector3 mousePosition { get; private set; }
@@ -337,7 +337,7 @@ namespace UnityEngine
         public static bool RepeatButton(Rect position, string text)
         {
             Vector3 m = Input.mousePosition;
-            return Input.mouseHeld && position.Contains(new Vector2(m.x, Screen.height - m.y));
+            return Input.GetMouseButton(0) && position.Contains(new Vector2(m.x, Screen.height - m.y));
         }
     }
 }
