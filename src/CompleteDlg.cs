@@ -587,7 +587,7 @@ public class CompleteDlg : BasePopupUI
                         LevelItem.clickedItemName = nextBigLevel + "_" + nextSubLevel;
                         // The level is set before this notification, which starts it directly; a
                         // locked scene goes to level select.
-                        Facade.Instance.SendNotification(12, false);
+                        Facade.Instance.SendNotification(Notifications.SHOW_SHOP, false);
                     }
                     else
                     {

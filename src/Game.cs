@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using LitJson;
 using NorvaDex.Patterns;
-using NorvaDex.Interfaces;
 using NorvaDex.Utils;
 
 /// <summary>
@@ -629,7 +628,7 @@ public class Game : MonoBehaviour
 			}
 
 			//游戏失败通知
-			((INotifier)Facade.Instance).SendNotification(17);
+			Facade.Instance.SendNotification(Notifications.SHOW_REVIVE);
 			enabled = false;
 			// PlayerCar.instance must exist here, in both branches.
 			PlayerCar.instance.enabled = false;

@@ -432,9 +432,8 @@ public class GameUI : BaseUI {
 					magnetBg.color = Color.gray;
 					magnetTipCount = 100;
 				}else {
-					// This and 16 are raw notification ids for the shield path. They are also sent
-					// after the countdown when stock is empty.
-					Facade.Instance.SendNotification(15);
+					// The magnet and shield shops also open after the countdown when stock is empty.
+					Facade.Instance.SendNotification(Notifications.SHOW_MAGNET_NO_ENOUGH);
 				}
 			}
 			break;
@@ -463,7 +462,7 @@ public class GameUI : BaseUI {
 					shieldNum.text = LocalDB.shieldCount + "X";
 					shieldTipCount = 100;
 				}else {
-					Facade.Instance.SendNotification(16);
+					Facade.Instance.SendNotification(Notifications.SHOW_SHIELD_NO_ENOUGH);
 				}
 			}
 			break;
@@ -929,9 +928,9 @@ public class GameUI : BaseUI {
 															// Random.Range(0, 10) returns 0..9, so each offer
 															// has an even chance.
 															if (UnityEngine.Random.Range(0, 10) >= 5) {
-																Facade.Instance.SendNotification(15);
+																Facade.Instance.SendNotification(Notifications.SHOW_MAGNET_NO_ENOUGH);
 															} else {
-																Facade.Instance.SendNotification(16);
+																Facade.Instance.SendNotification(Notifications.SHOW_SHIELD_NO_ENOUGH);
 															}
 														}
 													}, true);
@@ -939,14 +938,14 @@ public class GameUI : BaseUI {
 													IceTimer.Start(Global.TOOL_BUY_SHOW_TIME, 1, null, delegate() {
 														if (!BasePopupUI.HasUIShow()) {
 															buyToolShow = true;
-															Facade.Instance.SendNotification(15);
+															Facade.Instance.SendNotification(Notifications.SHOW_MAGNET_NO_ENOUGH);
 														}
 													}, true);
 												} else if (LocalDB.shieldCount <= 0) {
 													IceTimer.Start(Global.TOOL_BUY_SHOW_TIME, 1, null, delegate() {
 														if (!BasePopupUI.HasUIShow()) {
 															buyToolShow = true;
-															Facade.Instance.SendNotification(16);
+															Facade.Instance.SendNotification(Notifications.SHOW_SHIELD_NO_ENOUGH);
 														}
 													}, true);
 												}

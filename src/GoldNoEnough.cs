@@ -33,7 +33,7 @@ public class GoldNoEnough : BasePopupUI
             case "Yes":
                 Hide();
                 // When opened from another popup, Yes starts billing item 2; otherwise it sends
-                // notification 13.
+                // GO_BANK.
                 if (fromId >= 0)
                 {
                     if (TaltetixFacade.Instance.IsBillingSupported())
@@ -43,7 +43,7 @@ public class GoldNoEnough : BasePopupUI
                 }
                 else
                 {
-                    Facade.Instance.SendNotification(13);
+                    Facade.Instance.SendNotification(Notifications.GO_BANK);
                 }
                 break;
             case "No":

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using NorvaDex.Interfaces;
 using NorvaDex.Patterns;
 using NorvaDex.Utils;
 
@@ -515,7 +514,7 @@ public class Item : MonoBehaviour {
 							SoundManager.PlaySound(19);
 							hited=true;
 							// The same help is not shown twice in a row. Ids 100 and 101 get
-							// forced help, and any other id is sent as notification 11.
+							// forced help, and any other id is sent as SHOW_HELP.
 							if(HelpDlg.curHelpId!=id){
 								if(id==100){//跳台火箭
 									HelpDlg.curHelpId=100;
@@ -524,7 +523,7 @@ public class Item : MonoBehaviour {
 									HelpDlg.curHelpId=101;
 									GameUI.instance.showForceHelp(false);
 								}else
-									((INotifier)Facade.Instance).SendNotification(11,id);
+									Facade.Instance.SendNotification(Notifications.SHOW_HELP,id);
 							}
 							return true;
 						}else{

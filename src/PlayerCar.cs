@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using NorvaDex.Patterns;
 using NorvaDex.Utils;
 using UnityEngine;
-using NorvaDex.Interfaces;
 
 public class PlayerCar : MonoBehaviour
 {
@@ -987,20 +986,21 @@ public class PlayerCar : MonoBehaviour
 		{
 			float x = 0f;
 			// With shopShowSecretCar, x is 0, so there is never a secret-car roll. Otherwise x
-			// above 0.75, about a 25% chance, sends 33 instead of 6. Level 0-2 always sends 29.
+			// above 0.75, about a 25% chance, sends SHOW_SECRET_CAR_DLG instead of
+			// SHOW_COMPLETE_DLG. Level 0-2 always sends SHOW_GIFT_DLG.
 			x = ((!LocalDB.shopShowSecretCar) ? UnityEngine.Random.Range(0f, 1f) : 0f);
 			if (SelectLevel.curBigLevel == 0 && SelectLevel.curSubLevel == 2)
 			{
 				x = 0f;
-				((INotifier)Facade.Instance).SendNotification(29, true);
+				Facade.Instance.SendNotification(Notifications.SHOW_GIFT_DLG, true);
 			}
 			else if (x <= 0.75f)
 			{
-				((INotifier)Facade.Instance).SendNotification(6, true);
+				Facade.Instance.SendNotification(Notifications.SHOW_COMPLETE_DLG, true);
 			}
 			if (x > 0.75f)
 			{
-				((INotifier)Facade.Instance).SendNotification(33);
+				Facade.Instance.SendNotification(Notifications.SHOW_SECRET_CAR_DLG);
 			}
 		});
 	}

@@ -110,7 +110,7 @@ public class SelectLevel : BaseUI
     {
         if (Input.GetKeyDown(KeyCode.Escape))
         {
-            NorvaDex.Patterns.Facade.Instance.SendNotification(0);
+            NorvaDex.Patterns.Facade.Instance.SendNotification(Notifications.SHOW_MAIN);
             return;
         }
         Vector3 mousePosition = Input.mousePosition;
@@ -250,7 +250,7 @@ public class SelectLevel : BaseUI
                 return;
 
             case "Back":
-                NorvaDex.Patterns.Facade.Instance.SendNotification(0, this);
+                NorvaDex.Patterns.Facade.Instance.SendNotification(Notifications.SHOW_MAIN, this);
                 return;
 
             case "123":
@@ -272,7 +272,7 @@ public class SelectLevel : BaseUI
                 return;
 
             case "Shop":
-                NorvaDex.Patterns.Facade.Instance.SendNotification(12);
+                NorvaDex.Patterns.Facade.Instance.SendNotification(Notifications.SHOW_SHOP);
                 return;
 
             default:
@@ -313,7 +313,7 @@ public class SelectLevel : BaseUI
                 // a normal level tap takes.
                 if (GiftDlg.enterGame)
                 {
-                    NorvaDex.Patterns.Facade.Instance.SendNotification(12, false);
+                    NorvaDex.Patterns.Facade.Instance.SendNotification(Notifications.SHOW_SHOP, false);
                 }
                 break;
 
@@ -324,7 +324,7 @@ public class SelectLevel : BaseUI
                 LocalDB.updateGold(0x1388);
                 // Product 1 marks item "0_2" as clicked and loads scene "lv0" directly.
                 LevelItem.clickedItemName = "0_2";
-                NorvaDex.Patterns.Facade.Instance.SendNotification(2, "lv" + 0);
+                NorvaDex.Patterns.Facade.Instance.SendNotification(Notifications.ENTER_GAME, "lv" + 0);
                 break;
 
             case 6:
@@ -339,7 +339,7 @@ public class SelectLevel : BaseUI
 
             case 7:
                 LocalDB.updateSecretCar(true);
-                NorvaDex.Patterns.Facade.Instance.SendNotification(6, true);
+                NorvaDex.Patterns.Facade.Instance.SendNotification(Notifications.SHOW_COMPLETE_DLG, true);
                 break;
         }
         // enterGame is cleared after every result, so a later payment does not carry on into a
@@ -351,11 +351,10 @@ public class SelectLevel : BaseUI
     public void receivePaymentFail(int idx)
     {
         TaltetixFacade.Instance.Toast(Global.buyFailedTip, false);
-        // If gift product 5 fails after a level tap, the player still goes on through notification
-        // 12.
+        // If gift product 5 fails after a level tap, the player still goes on through SHOW_SHOP.
         if (idx == 5 && GiftDlg.enterGame)
         {
-            NorvaDex.Patterns.Facade.Instance.SendNotification(12, false);
+            NorvaDex.Patterns.Facade.Instance.SendNotification(Notifications.SHOW_SHOP, false);
         }
         GiftDlg.enterGame = false;
         Debug.Log("SelectLevel.receivePaymentFail");
@@ -678,11 +677,11 @@ internal class LevelItem
         if (LocalDB.maxBigLevel == 0 && LocalDB.maxSubLevel == this.subLevel && this.subLevel == 3)
         {
             GiftDlg.enterGame = true;
-            NorvaDex.Patterns.Facade.Instance.SendNotification(29);
+            NorvaDex.Patterns.Facade.Instance.SendNotification(Notifications.SHOW_GIFT_DLG);
         }
         else
         {
-            NorvaDex.Patterns.Facade.Instance.SendNotification(12, false);
+            NorvaDex.Patterns.Facade.Instance.SendNotification(Notifications.SHOW_SHOP, false);
         }
     }
 }
@@ -711,21 +710,21 @@ public class SelectLevelMediator : NorvaDex.Patterns.Mediator
 
     public override void OnRegister()
     {
-        // Notification 1 comes back to this mediator and calls Show.
-        base.SendNotification(1);
+        // SHOW_SELECT_LEVEL comes back to this mediator and calls Show.
+        base.SendNotification(Notifications.SHOW_SELECT_LEVEL);
     }
 
     public override IList<int> ListNotificationInterests()
     {
         IList<int> list = new List<int>();
-        list.Add(1);
-        list.Add(0);
-        list.Add(2);
-        list.Add(12);
-        list.Add(23);
-        list.Add(24);
-        list.Add(32);
-        list.Add(29);
+        list.Add(Notifications.SHOW_SELECT_LEVEL);
+        list.Add(Notifications.SHOW_MAIN);
+        list.Add(Notifications.ENTER_GAME);
+        list.Add(Notifications.SHOW_SHOP);
+        list.Add(Notifications.RECEIVE_PAYMENT_SUCCESS);
+        list.Add(Notifications.RECEIVE_PAYMENT_FAIL);
+        list.Add(Notifications.SHOW_PAYMENT_DLG);
+        list.Add(Notifications.SHOW_GIFT_DLG);
         return list;
     }
 
@@ -740,21 +739,21 @@ public class SelectLevelMediator : NorvaDex.Patterns.Mediator
         System.Action action = notification.Action;
         switch (name)
         {
-            case 1:
+            case Notifications.SHOW_SELECT_LEVEL:
                 this.selectLevel.Show();
                 return;
 
-            case 0:
+            case Notifications.SHOW_MAIN:
                 NorvaDex.Patterns.Facade.Instance.RemoveMediator(this.MediatorName);
                 this.loading.Load("MainMenu");
                 return;
 
-            case 2:
+            case Notifications.ENTER_GAME:
                 NorvaDex.Patterns.Facade.Instance.RemoveMediator(this.MediatorName);
                 this.loading.Load(body.ToString());
                 return;
 
-            case 12:
+            case Notifications.SHOW_SHOP:
                 // A null body means the shop shows all its buttons.
                 if (body == null)
                 {
@@ -769,21 +768,21 @@ public class SelectLevelMediator : NorvaDex.Patterns.Mediator
                 this.loading.Load("Shop");
                 return;
 
-            case 23:
+            case Notifications.RECEIVE_PAYMENT_SUCCESS:
                 // The body must be a boxed int; otherwise the cast throws.
                 this.selectLevel.receivePayment((int)body);
                 return;
 
-            case 24:
+            case Notifications.RECEIVE_PAYMENT_FAIL:
                 this.selectLevel.receivePaymentFail((int)body);
                 return;
 
-            case 32:
+            case Notifications.SHOW_PAYMENT_DLG:
                 NorvaDex.Patterns.Facade.Instance.RemoveMediator(this.MediatorName);
                 this.loading.Load("Payment");
                 return;
 
-            case 29:
+            case Notifications.SHOW_GIFT_DLG:
                 this.gift.Show((body == null) ? false : (bool)body);
                 return;
 

@@ -133,6 +133,6 @@ public class ShieldNoEnough : BasePopupUI
             Game.instance.resume(true);
             return;
         }
-        NorvaDex.Patterns.Facade.Instance.SendNotification(14, 16);
+        NorvaDex.Patterns.Facade.Instance.SendNotification(Notifications.SHOW_GOLD_NO_ENOUGH, Notifications.SHOW_SHIELD_NO_ENOUGH);
     }
 }

@@ -302,7 +302,7 @@ public class SlotDlg : BasePopupUI
 		else if (hitName.Equals("GiftBox"))
 		{
 			SoundManager.PlaySound(0);
-			// Set before Hide so that Hide skips notification 21.
+			// Set before Hide so that Hide skips SHOW_COMPLETE_BTNS.
 			toGiftDlg = true;
 			Hide();
 			Facade.Instance.SendNotification(Notifications.SHOW_GIFT_DLG);
@@ -518,8 +518,8 @@ public class SlotDlg : BasePopupUI
 	}
 
 	/// <summary>
-	/// After a completed level this sends 21, unless the player is heading to the gift dialog.
-	/// Otherwise LOAD_SHOP_TO_MAIN_MENU makes ShopMediator refresh prop counts.
+	/// After a completed level this sends SHOW_COMPLETE_BTNS, unless the player is heading to the
+	/// gift dialog. Otherwise UPDATE_SHOP_PROP_NUM makes ShopMediator refresh prop counts.
 	/// </summary>
 	public override void Hide()
 	{
@@ -535,7 +535,7 @@ public class SlotDlg : BasePopupUI
 
 				if (!toGiftDlg)
 				{
-					Facade.Instance.SendNotification(21);
+					Facade.Instance.SendNotification(Notifications.SHOW_COMPLETE_BTNS);
 				}
 			}
 			else
