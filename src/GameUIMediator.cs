@@ -107,7 +107,6 @@ public class GameUIMediator : Mediator
     {
         object body = notification.Body;
         int name = notification.Name;
-        System.Action action = notification.Action;
         switch (name)
         {
             // Every scene change removes this mediator first, so notifications sent during the

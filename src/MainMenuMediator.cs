@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 using NorvaDex.Interfaces;
@@ -63,7 +62,6 @@ public class MainMenuMediator : Mediator {
     public override void HandleNotification(INotification notification) {
         object body = notification.Body;
         int name = notification.Name;
-        Action callback = notification.Action;
 
         switch (name) {
             case Notifications.SHOW_MAIN:

@@ -3,7 +3,6 @@ using System.Collections;
 using NorvaDex.Patterns;
 using NorvaDex.Interfaces;
 using System.Collections.Generic;
-using System;
 
 /// <summary>
 /// Routes payment results to PaymentDlg and loads level select on leaving, unregistering itself
@@ -43,7 +42,6 @@ public class PaymentMediator : Mediator
     {
         object data = notification.Body;
         int nid = notification.Name;
-        Action del = notification.Action;
         switch (nid)
         {
             case Notifications.RECEIVE_PAYMENT_SUCCESS:

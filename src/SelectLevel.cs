@@ -736,7 +736,6 @@ public class SelectLevelMediator : NorvaDex.Patterns.Mediator
     {
         object body = notification.Body;
         int name = notification.Name;
-        System.Action action = notification.Action;
         switch (name)
         {
             case Notifications.SHOW_SELECT_LEVEL:

@@ -1,14 +1,10 @@
-using System;
-
 namespace NorvaDex.Interfaces {
     /// <summary>
-    /// A message sent through the Facade: its id, an optional body and an optional callback.
+    /// A message sent through the Facade: its id and an optional body.
     /// </summary>
     public interface INotification {
         int Name { get; }
 
         object Body { get; }
-
-        Action Action { get; }
     }
 }

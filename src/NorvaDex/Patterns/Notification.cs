@@ -1,4 +1,3 @@
-using System;
 using NorvaDex.Interfaces;
 
 namespace NorvaDex.Patterns {
@@ -11,7 +10,5 @@ namespace NorvaDex.Patterns {
         public int Name { get; private set; }
 
         public object Body { get; private set; }
-
-        public Action Action { get; private set; }
     }
 }
