@@ -49,7 +49,7 @@ public class SelectLevel : BaseUI
         this.levelsPosX = new float[3];
         this.btnMoveX = 0.6f;
         this.pageIconX = new float[3];
-        this.alphaDis = 0.01f;
+        this.alphaDis = ALPHA_DIS;
         this.scenePos = new Vector3[3];
         // Items are indexed as [page, row * 5 + column], giving 3 pages of 15. The second index
         // equals the number after '_' in the item's name.
@@ -70,14 +70,14 @@ public class SelectLevel : BaseUI
         this.rightOriginX = this.rightBtn.localPosition.x;
         // The z gap between the two neighbour scene markers is how far the scenes move per page.
         // Page i rests at -gap * i, so a gap of 20 puts the pages at z 0, -20 and -40.
-        float num = Mathf.Abs((this.neighbourScene[1].localPosition.z - this.neighbourScene[0].localPosition.z));
+        float pageGap = Mathf.Abs(this.neighbourScene[1].localPosition.z - this.neighbourScene[0].localPosition.z);
         Transform parent = transform.Find("Page");
         Vector3 localPosition = this.scenes.localPosition;
 
         for (int i = 0; i < 3; i++)
         {
             this.pageIconX[i] = parent.Find("Page" + (i + 1)).localPosition.x;
-            localPosition.z = -num * (float)i;
+            localPosition.z = -pageGap * i;
             this.scenePos[i] = localPosition;
         }
 
@@ -139,29 +139,28 @@ public class SelectLevel : BaseUI
 
     private void FixedUpdate()
     {
-        // mousePosition holds the left arrow's position. The arrows swing up to 15 units
-        // either side of their origins in opposite directions, turning at each limit. At 0.6 per
-        // step, a 30-unit swing takes 50 steps.
-        Vector3 mousePosition = this.leftBtn.localPosition;
-        Vector3 localPosition = this.rightBtn.localPosition;
+        // The arrows swing up to 15 units either side of their origins in opposite directions,
+        // turning at each limit. At 0.6 per step, a 30-unit swing takes 50 steps.
+        Vector3 leftPos = this.leftBtn.localPosition;
+        Vector3 rightPos = this.rightBtn.localPosition;
 
-        if (mousePosition.x > this.leftOriginX + 15f)
+        if (leftPos.x > this.leftOriginX + 15f)
         {
-            mousePosition.x = this.leftOriginX + 15f;
-            localPosition.x = this.rightOriginX - 15f;
+            leftPos.x = this.leftOriginX + 15f;
+            rightPos.x = this.rightOriginX - 15f;
             this.btnMoveX = -this.btnMoveX;
         }
-        else if (mousePosition.x < this.leftOriginX - 15f)
+        else if (leftPos.x < this.leftOriginX - 15f)
         {
-            mousePosition.x = this.leftOriginX - 15f;
-            localPosition.x = this.rightOriginX + 15f;
+            leftPos.x = this.leftOriginX - 15f;
+            rightPos.x = this.rightOriginX + 15f;
             this.btnMoveX = -this.btnMoveX;
         }
 
-        mousePosition.x += this.btnMoveX;
-        localPosition.x -= this.btnMoveX;
-        this.leftBtn.localPosition = mousePosition;
-        this.rightBtn.localPosition = localPosition;
+        leftPos.x += this.btnMoveX;
+        rightPos.x -= this.btnMoveX;
+        this.leftBtn.localPosition = leftPos;
+        this.rightBtn.localPosition = rightPos;
     }
 
     private void OnApplicationFocus(bool value)
@@ -187,35 +186,35 @@ public class SelectLevel : BaseUI
     private void initLevels()
     {
         Transform parent = this.scrollLevel;
-        Transform transform = parent.Find("Item");
-        Transform transform2 = parent.Find("ItemX");
-        Transform transform3 = parent.Find("ItemY");
+        Transform item = parent.Find("Item");
+        Transform itemX = parent.Find("ItemX");
+        Transform itemY = parent.Find("ItemY");
         LevelItem.disX = 0f;
         LevelItem.disY = 0f;
-        Vector3 localPosition = transform.localPosition;
-        LevelItem.initScale = transform.localScale;
-        LevelItem.disX = Mathf.Abs((localPosition.x - transform2.localPosition.x));
-        LevelItem.disY = Mathf.Abs((localPosition.y - transform3.localPosition.y));
-        Object.Destroy(transform2.gameObject);
-        Object.Destroy(transform3.gameObject);
+        Vector3 localPosition = item.localPosition;
+        LevelItem.initScale = item.localScale;
+        LevelItem.disX = Mathf.Abs(localPosition.x - itemX.localPosition.x);
+        LevelItem.disY = Mathf.Abs(localPosition.y - itemY.localPosition.y);
+        Object.Destroy(itemX.gameObject);
+        Object.Destroy(itemY.gameObject);
         LevelItem.initPos = localPosition;
 
         for (int i = 0; i < 3; i++)
         {
             // Page i is drawn i * 800 to the right, so the strip rests at x = -i * 800 to show it.
-            float num2 = (float)i * 800f;
-            this.levelsPosX[i] = num2 * -1f;
+            float levelDis = i * 800f;
+            this.levelsPosX[i] = -levelDis;
 
             for (int j = 0; j < 3; j++)
             {
                 for (int k = 0; k < 5; k++)
                 {
-                    this.items[i, j * 5 + k] = new LevelItem((Transform)Object.Instantiate(transform), parent, i, j, k, num2);
+                    this.items[i, j * 5 + k] = new LevelItem((Transform)Object.Instantiate(item), parent, i, j, k, levelDis);
                 }
             }
         }
 
-        Object.Destroy(transform.gameObject);
+        Object.Destroy(item.gameObject);
     }
 
     public void OnClick()
@@ -227,15 +226,14 @@ public class SelectLevel : BaseUI
         }
         SoundManager.PlaySound(0, -1f, false, 0f);
         string name = UICamera.lastHit.transform.name;
-        string[] array = name.Split('_');
+        string[] parts = name.Split('_');
         // Only names with exactly one '_' and a leading digit count as level items. For example,
-        // "1_7" is page 1, item 7, and is routed to the "123" case.
-        if (array.Length == 2)
+        // "1_7" is page 1, item 7, and is routed to the LEVEL_ITEM_NAME case.
+        if (parts.Length == 2)
         {
-            char[] array2 = array[0].ToCharArray();
-            if (char.IsNumber(array2[0]))
+            if (char.IsNumber(parts[0][0]))
             {
-                name = "123";
+                name = LEVEL_ITEM_NAME;
             }
         }
 
@@ -253,20 +251,20 @@ public class SelectLevel : BaseUI
                 NorvaDex.Patterns.Facade.Instance.SendNotification(Notifications.SHOW_MAIN, this);
                 return;
 
-            case "123":
+            case LEVEL_ITEM_NAME:
                 // A release after a total drag of more than scrollMinDisX (7) is a swipe, not a
                 // tap.
                 if (Mathf.Abs(this.scrollDis) > this.scrollMinDisX)
                 {
                     return;
                 }
-                int level = int.Parse(array[0]);
-                int num = int.Parse(array[1]);
+                int level = int.Parse(parts[0]);
+                int index = int.Parse(parts[1]);
                 // Taps on items of a locked page are dropped. The item also checks its own
                 // unlocked flag.
                 if (LocalDB.sceneUnlocked[level])
                 {
-                    this.items[level, num].OnClick();
+                    this.items[level, index].OnClick();
                     return;
                 }
                 return;
@@ -308,7 +306,7 @@ public class SelectLevel : BaseUI
             case 5:
                 LocalDB.updateMagnet(10);
                 LocalDB.updateShield(10);
-                LocalDB.updateGold(0x186a0);
+                LocalDB.updateGold(Global.BUY_FROM_GIFT_GOLD);
                 // A gift bought after a level tap continues to the shop with false, the same path
                 // a normal level tap takes.
                 if (GiftDlg.enterGame)
@@ -321,7 +319,7 @@ public class SelectLevel : BaseUI
                 LocalDB.updateActive(true);
                 LocalDB.updateMagnet(10);
                 LocalDB.updateShield(10);
-                LocalDB.updateGold(0x1388);
+                LocalDB.updateGold(5000);
                 // Product 1 marks item "0_2" as clicked and loads scene "lv0" directly.
                 LevelItem.clickedItemName = "0_2";
                 NorvaDex.Patterns.Facade.Instance.SendNotification(Notifications.ENTER_GAME, "lv" + 0);
@@ -390,15 +388,14 @@ public class SelectLevel : BaseUI
         // distance. A strip farther than that from every page stays on page 0. With the strict
         // comparison, ties keep the higher page. Example: x -900 gives distances 900, 100 and
         // 1700, so page 1.
-        float num = Mathf.Abs(this.levelsPosX[this.levelsPosX.Length - 1]);
+        float minDis = Mathf.Abs(this.levelsPosX[this.levelsPosX.Length - 1]);
         int page = 0;
-        float num2 = 0f;
         for (int i = this.levelsPosX.Length - 1; i >= 0; i--)
         {
-            num2 = Mathf.Abs(this.levelsPosX[i] - localPosition.x);
-            if (num > num2)
+            float dis = Mathf.Abs(this.levelsPosX[i] - localPosition.x);
+            if (minDis > dis)
             {
-                num = num2;
+                minDis = dis;
                 page = i;
             }
         }
@@ -498,13 +495,12 @@ internal class LevelItem
         this.winStar = new Transform[3];
         this.loseStar = new Transform[2];
         trans.parent = parent;
-        Vector3 vector = Vector3.zero;
-        vector = LevelItem.initPos;
+        Vector3 pos = LevelItem.initPos;
         // Example: disX 100, disY 90, row 1, column 3 on page 2 gives x = initPos.x + 300 + 1600
         // and y = initPos.y - 90.
-        vector.x += LevelItem.disX * (float)column + levelDis;
-        vector.y -= LevelItem.disY * (float)row;
-        trans.localPosition = vector;
+        pos.x += LevelItem.disX * column + levelDis;
+        pos.y -= LevelItem.disY * row;
+        trans.localPosition = pos;
         trans.localScale = LevelItem.initScale;
         this.trans = trans;
         this.bigLevel = bigLevel;
@@ -520,24 +516,21 @@ internal class LevelItem
         this.backBg = this.trans.Find("BackBg").gameObject;
         this.levelBg = this.trans.Find("Bg").GetComponent<UISpriteAnimation>();
         this.levelBg.RebuildSpriteList();
-        this.levelBg.gotoAndStop(1);
+        this.levelBg.gotoAndStop(UNLOCK_FRAME);
         this.lockObj = this.trans.Find("Lock").gameObject;
         this.perfectObj = this.trans.Find("Perfect").gameObject;
         this.levelNum = this.trans.GetComponent<AnimNum>();
         this.levelNum.setNum(0);
-        int num = 0;
         Transform parent = this.trans.Find("WinStar");
-        for (num = this.winStar.Length - 1; num >= 0; num--)
+        for (int i = this.winStar.Length - 1; i >= 0; i--)
         {
-            Transform transform = parent.Find("Star" + (num + 1));
-            this.winStar[num] = transform;
+            this.winStar[i] = parent.Find("Star" + (i + 1));
         }
 
         parent = this.trans.Find("LoseStar");
-        for (num = this.loseStar.Length - 1; num >= 0; num--)
+        for (int i = this.loseStar.Length - 1; i >= 0; i--)
         {
-            Transform transform = parent.Find("Star" + (num + 1));
-            this.loseStar[num] = transform;
+            this.loseStar[i] = parent.Find("Star" + (i + 1));
         }
     }
 
@@ -584,44 +577,39 @@ internal class LevelItem
                 CommonUtil.SetActiveSelf(this.backBg, true);
             }
             CommonUtil.SetActiveSelf(this.lockObj, false);
-            this.levelBg.gotoAndStop(1);
+            this.levelBg.gotoAndStop(UNLOCK_FRAME);
         }
         else
         {
             this.unlocked = false;
             CommonUtil.SetActiveSelf(this.backBg, false);
             CommonUtil.SetActiveSelf(this.lockObj, true);
-            this.levelBg.gotoAndStop(0);
+            this.levelBg.gotoAndStop(LOCK_FRAME);
         }
 
-        int num2 = 0;
-        int num3 = 0;
         // With n stars, win stars 1..n show. loseStar[0] shows only at 1 star and loseStar[1] at 1
         // or 2, so they fill the empty slots. Zero stars hide everything.
-        int num4 = LocalDB.levelStars[this.bigLevel, this.subLevel];
-        if (num4 > 0)
+        int stars = LocalDB.levelStars[this.bigLevel, this.subLevel];
+        if (stars > 0)
         {
-            num3 = 0;
-            num2 = this.winStar.Length;
-            while (num3 < num2)
+            for (int i = 0; i < this.winStar.Length; i++)
             {
-                if (num3 < num4)
+                if (i < stars)
                 {
-                    CommonUtil.SetActiveSelf(this.winStar[num3].gameObject, true);
+                    CommonUtil.SetActiveSelf(this.winStar[i].gameObject, true);
                 }
                 else
                 {
-                    CommonUtil.SetActiveSelf(this.winStar[num3].gameObject, false);
+                    CommonUtil.SetActiveSelf(this.winStar[i].gameObject, false);
                 }
-                num3++;
             }
 
-            if (num4 == 1)
+            if (stars == 1)
             {
                 CommonUtil.SetActiveSelf(this.loseStar[0].gameObject, true);
                 CommonUtil.SetActiveSelf(this.loseStar[1].gameObject, true);
             }
-            else if (num4 == 2)
+            else if (stars == 2)
             {
                 CommonUtil.SetActiveSelf(this.loseStar[0].gameObject, false);
                 CommonUtil.SetActiveSelf(this.loseStar[1].gameObject, true);
@@ -634,20 +622,14 @@ internal class LevelItem
         }
         else
         {
-            num3 = 0;
-            num2 = this.winStar.Length;
-            while (num3 < num2)
+            for (int i = 0; i < this.winStar.Length; i++)
             {
-                CommonUtil.SetActiveSelf(this.winStar[num3].gameObject, false);
-                num3++;
+                CommonUtil.SetActiveSelf(this.winStar[i].gameObject, false);
             }
 
-            num3 = 0;
-            num2 = this.loseStar.Length;
-            while (num3 < num2)
+            for (int i = 0; i < this.loseStar.Length; i++)
             {
-                CommonUtil.SetActiveSelf(this.loseStar[num3].gameObject, false);
-                num3++;
+                CommonUtil.SetActiveSelf(this.loseStar[i].gameObject, false);
             }
         }
 
@@ -698,13 +680,13 @@ public class SelectLevelMediator : NorvaDex.Patterns.Mediator
 
     public SelectLevelMediator(SelectLevel selectLevel)
     {
-        Transform transform = GameObject.Find("/Popup/Camera/Anchor/Popup").transform;
-        this.loading = transform.Find("Loading").GetComponent<Loading>();
-        this.gift = transform.Find("GiftDlg").GetComponent<GiftDlg>();
+        Transform popup = GameObject.Find("/Popup/Camera/Anchor/Popup").transform;
+        this.loading = popup.Find("Loading").GetComponent<Loading>();
+        this.gift = popup.Find("GiftDlg").GetComponent<GiftDlg>();
         this.gift.Hide();
         this.loading.init();
-        EndLoading component = transform.Find("EndLoading").GetComponent<EndLoading>();
-        component.Show(null);
+        EndLoading endLoading = popup.Find("EndLoading").GetComponent<EndLoading>();
+        endLoading.Show(null);
         this.selectLevel = selectLevel;
     }
 
