@@ -168,7 +168,7 @@ public class PlayerCar : MonoBehaviour
 			dizzyStar = trans.Find("DizzyStar");
 			// Half the collider width is used to keep the whole car inside the track bounds, not
 			// just its centre.
-			halfCarW = ((Component)this).collider.bounds.extents.x;
+			halfCarW = collider.bounds.extents.x;
 		}
 		contraryOpState = (_droped = false);
 		// Chained assignment clears every flag to false in one statement. This resets the statics
@@ -177,7 +177,7 @@ public class PlayerCar : MonoBehaviour
 		showComplete = false;
 		flashInterval = (dieStateTime = 0f);
 		instance = this;
-		rigid = ((Component)this).rigidbody;
+		rigid = rigidbody;
 		trans.localScale = originScale;
 		trans.eulerAngles = Vector3.zero;
 		scenes = Game.instance.scenes;
@@ -185,7 +185,7 @@ public class PlayerCar : MonoBehaviour
 		endZ = Game.endSceneZ;
 		endHalfLen = Game.endSceneHalf;
 		lastSpeed = -1f;
-		((Component)this).collider.enabled = true;
+		collider.enabled = true;
 		rigid.isKinematic = false;
 		resetGravity(false);
 		resetRigid();
@@ -203,10 +203,10 @@ public class PlayerCar : MonoBehaviour
 		else
 		{
 			shieldState = false;
-			CommonUtil.SetActiveRecursively(((Component)shieldModel).gameObject, false);
+			CommonUtil.SetActiveRecursively(shieldModel.gameObject, false);
 		}
-		CommonUtil.SetActiveSelf(((Component)dizzyStar).gameObject, false);
-		CommonUtil.SetActiveRecursively(((Component)shadow).gameObject, true);
+		CommonUtil.SetActiveSelf(dizzyStar.gameObject, false);
+		CommonUtil.SetActiveRecursively(shadow.gameObject, true);
 		Vector3 position = trans.position;
 		position.x = 0f;
 		position.y = 0.2f;
@@ -238,11 +238,11 @@ public class PlayerCar : MonoBehaviour
 			}
 			// All weapon variants are hidden first. Then only the selected WeaponN child and its
 			// parents are turned back on.
-			CommonUtil.SetActiveRecursively(((Component)weapon).gameObject, false);
-			CommonUtil.SetActiveRecursively(((Component)magnetModel).gameObject, false);
-			CommonUtil.SetActiveSelf(((Component)weapon).gameObject, true);
+			CommonUtil.SetActiveRecursively(weapon.gameObject, false);
+			CommonUtil.SetActiveRecursively(magnetModel.gameObject, false);
+			CommonUtil.SetActiveSelf(weapon.gameObject, true);
 			weapon = weapon.Find("Weapon" + LocalDB.curWeaponIdx);
-			CommonUtil.SetActiveRecursively(((Component)weapon).gameObject, true);
+			CommonUtil.SetActiveRecursively(weapon.gameObject, true);
 			int count = carBodys.Length;
 			carBodys[count - 1] = weapon;
 			partOriginPos[count - 1] = weapon.localPosition;
@@ -324,7 +324,7 @@ public class PlayerCar : MonoBehaviour
 					if (hit.transform.name.Equals("Cube"))
 					{
 						resetGravity(true, 0, false);
-						Physics.gravity = hit.transform.up * (0f - gravity);
+						Physics.gravity = hit.transform.up * -gravity;
 						trans.rotation = Quaternion.Lerp(trans.rotation, hit.transform.rotation, 0.3f);
 					}
 					else
@@ -377,7 +377,7 @@ public class PlayerCar : MonoBehaviour
 				}
 				down = trans.position;
 				// Past the loop's midpoint, the car drifts toward +x, the exit side.
-				if (down.z > ((Component)curScene).transform.position.z - curScene.HalfLength * 0.5f && down.x < 1f)
+				if (down.z > curScene.transform.position.z - curScene.HalfLength * 0.5f && down.x < 1f)
 				{
 					down.x += curScene.boundWidth * Time.fixedDeltaTime * 0.4f;
 					trans.position = down;
@@ -389,14 +389,14 @@ public class PlayerCar : MonoBehaviour
 				{
 					// On a spiral, gravity follows the surface normal under the car, so the car
 					// rides the banked surface.
-					Physics.gravity = hit.normal.normalized * (0f - gravity);
+					Physics.gravity = hit.normal.normalized * -gravity;
 					float angle = Vector3.Angle(trans.TransformDirection(Vector3.up), hit.normal.normalized);
 					if (Vector3.Cross(trans.up, hit.normal.normalized).z < 0f)
 					{
 						// This multiplies the angle by its own negation, giving -angle squared.
 						// For example, 20 degrees becomes -400. The rotation step below is scaled
 						// by 0.007, so a 20 degree error turns 2.8 degrees per step.
-						angle *= (0f - angle);
+						angle *= -angle;
 					}
 					if (angle < 0f)
 					{
@@ -490,12 +490,12 @@ public class PlayerCar : MonoBehaviour
 		// The horizontal follow step grows with the camera's x offset from the car. For example,
 		// with an offset of 5 and a fixed step of 0.02 s, the step is 0.08 + 5 * 0.02 = 0.18 units
 		// per step.
-		followStep = Mathf.Lerp(followStep, followStep + ((!(diff.x < 0f)) ? diff.x : (0f - diff.x)), Time.fixedDeltaTime);
+		followStep = Mathf.Lerp(followStep, followStep + Mathf.Abs(diff.x), Time.fixedDeltaTime);
 		if (diff.x > followStep)
 		{
 			position.x -= followStep;
 		}
-		else if (diff.x < 0f - followStep)
+		else if (diff.x < -followStep)
 		{
 			position.x += followStep;
 		}
@@ -548,7 +548,7 @@ public class PlayerCar : MonoBehaviour
 			return;
 		}
 		Vector3 position = trans.position;
-		float centerX = ((Component)curScene).transform.position.x;
+		float centerX = curScene.transform.position.x;
 		float halfBound = curScene.boundWidth * 0.5f;
 		float minX = 0f;
 		float maxX = 0f;
@@ -653,7 +653,7 @@ public class PlayerCar : MonoBehaviour
 		{
 			// Tilt steering uses the device's y acceleration. For example, 0.5 * 250 * 0.02 gives
 			// -2.5, and turn() turns this into a -37.5 degree yaw.
-			offset = 0f - Input.acceleration.y * gravitySensor * Time.fixedDeltaTime;
+			offset = -Input.acceleration.y * gravitySensor * Time.fixedDeltaTime;
 		}
 		else if (mouseDown)
 		{
@@ -707,7 +707,7 @@ public class PlayerCar : MonoBehaviour
 			}
 		}
 		// The same bounds as reviseCar, applied again after input has moved the car this step.
-		float centerX = ((Component)curScene).transform.position.x;
+		float centerX = curScene.transform.position.x;
 		float halfBound = curScene.boundWidth * 0.5f;
 		float minX = centerX - halfBound + halfCarW;
 		float maxX = centerX + halfBound - halfCarW;
@@ -737,9 +737,9 @@ public class PlayerCar : MonoBehaviour
 		if (carX > maxX)
 		{
 			trans.eulerAngles = Vector3.zero;
-			Vector3 position2 = trans.position;
-			position2.x = maxX;
-			trans.position = position2;
+			Vector3 position = trans.position;
+			position.x = maxX;
+			trans.position = position;
 			if (!rigid.isKinematic)
 			{
 				rigid.angularVelocity = Vector3.zero;
@@ -752,7 +752,7 @@ public class PlayerCar : MonoBehaviour
 		}
 		if (contraryOpState)
 		{
-			offset = 0f - offset;
+			offset = -offset;
 		}
 		if (curScene.isSpiral && carX < -4f && offset < 0f)
 		{
@@ -765,16 +765,16 @@ public class PlayerCar : MonoBehaviour
 			turn(offset);
 			return;
 		}
-		Vector3 position3 = trans.position;
+		Vector3 pos = trans.position;
 		if (offset > 0f)
 		{
-			position3.x = trans.position.x + 0.15f;
+			pos.x = trans.position.x + 0.15f;
 		}
 		else if (offset < 0f)
 		{
-			position3.x = trans.position.x - 0.15f;
+			pos.x = trans.position.x - 0.15f;
 		}
-		trans.position = position3;
+		trans.position = pos;
 	}
 
 	public void turn(float x)
@@ -847,11 +847,11 @@ public class PlayerCar : MonoBehaviour
 					{
 						position.x = Mathf.Lerp(position.x, 0f, 0.2f);
 						trans.position = position;
-						CommonUtil.SetActiveSelf(((Component)shadow).gameObject, false);
+						CommonUtil.SetActiveSelf(shadow.gameObject, false);
 					}
 					else
 					{
-						CommonUtil.SetActiveSelf(((Component)shadow).gameObject, true);
+						CommonUtil.SetActiveSelf(shadow.gameObject, true);
 					}
 				}
 			}
@@ -888,7 +888,7 @@ public class PlayerCar : MonoBehaviour
 			Transform hitTrans = hit.transform;
 			if (hitTrans.name.Equals("Body"))
 			{
-				Material material = ((Component)hitTrans).renderer.material;
+				Material material = hitTrans.renderer.material;
 				if (material.HasProperty("_TintColor"))
 				{
 					if (hitTrans != lastHitObj)
@@ -1007,7 +1007,7 @@ public class PlayerCar : MonoBehaviour
 
 	private void resetHitObj()
 	{
-		Material material = ((Component)lastHitObj).renderer.material;
+		Material material = lastHitObj.renderer.material;
 		Color color = material.GetColor("_TintColor");
 		color.a = 1f;
 		material.SetColor("_TintColor", color);
@@ -1064,7 +1064,7 @@ public class PlayerCar : MonoBehaviour
 		dying = true;
 		paused = true;
 		rigid.isKinematic = true;
-		((Component)this).collider.enabled = false;
+		collider.enabled = false;
 		GameUI.instance.hideAllStar();
 		GameUI.instance.updateLife(-5, false, true);
 		if (partsDir == null)
@@ -1081,8 +1081,8 @@ public class PlayerCar : MonoBehaviour
 				// times 10. The z of partsDir comes from the previous part.
 				partsAngle[i] = dir * 10f;
 			}
-			CommonUtil.SetActiveSelf(((Component)shadow).gameObject, false);
-			CommonUtil.SetActiveSelf(((Component)dizzyStar).gameObject, false);
+			CommonUtil.SetActiveSelf(shadow.gameObject, false);
+			CommonUtil.SetActiveSelf(dizzyStar.gameObject, false);
 		}
 		SoundManager.PlaySound(10, -1f, false, 0f);
 	}
@@ -1146,9 +1146,9 @@ public class PlayerCar : MonoBehaviour
 						rigid.velocity = Vector3.zero;
 						rigid.angularVelocity = Vector3.zero;
 					}
-					Vector3 position2 = trans.position;
-					position2.y = 0.2f;
-					trans.position = position2;
+					Vector3 position = trans.position;
+					position.y = 0.2f;
+					trans.position = position;
 				}
 			}
 			else
@@ -1231,7 +1231,7 @@ public class PlayerCar : MonoBehaviour
 			if (bottleStateTime > 3f && !changing)
 			{
 				bottleStateTime = 0f;
-				float delta2 = 0.3f;
+				float delta = 0.3f;
 				if (dying || showComplete)
 				{
 					bottleState = false;
@@ -1241,7 +1241,7 @@ public class PlayerCar : MonoBehaviour
 						CommonUtil.SetActiveRecursively(changeEffect, false);
 					}
 					dieStateTime = 0f;
-					delta2 = 0f;
+					delta = 0f;
 				}
 				else
 				{
@@ -1249,7 +1249,7 @@ public class PlayerCar : MonoBehaviour
 					showChange(5f, true);
 				}
 				trans.localScale = Vector3.one * 0.001f;
-				IceTimer.Start(delta2, 1, null, delegate
+				IceTimer.Start(delta, 1, null, delegate
 				{
 					bottleState = false;
 					changing = false;
@@ -1257,19 +1257,19 @@ public class PlayerCar : MonoBehaviour
 					{
 						CommonUtil.SetActiveRecursively(changeEffect, false);
 					}
-					Transform carTrans = ((Component)this).transform;
+					Transform carTrans = transform;
 					carTrans.localScale = originScale;
-					Vector3 pos4 = trans.position;
-					if (delta2 > 0.1f)
+					Vector3 pos = trans.position;
+					if (delta > 0.1f)
 					{
-						pos4 = changeEffect.transform.position;
+						pos = changeEffect.transform.position;
 					}
 					else
 					{
-						pos4.y = 0.2f;
+						pos.y = 0.2f;
 					}
-					pos4.y = 0.2f;
-					carTrans.position = pos4;
+					pos.y = 0.2f;
+					carTrans.position = pos;
 					carTrans.eulerAngles = Vector3.zero;
 					rigid.isKinematic = false;
 					if (!rigid.isKinematic)
@@ -1277,7 +1277,7 @@ public class PlayerCar : MonoBehaviour
 						rigid.velocity = Vector3.zero;
 						rigid.angularVelocity = Vector3.zero;
 					}
-					UnityEngine.Object.Destroy(((Component)trans).gameObject);
+					UnityEngine.Object.Destroy(trans.gameObject);
 					trans = carTrans;
 				}, true);
 			}
@@ -1291,7 +1291,7 @@ public class PlayerCar : MonoBehaviour
 			if (oreoStateTime > 3f && !changing)
 			{
 				oreoStateTime = 0f;
-				float delta3 = 0.3f;
+				float delta = 0.3f;
 				if (dying || showComplete)
 				{
 					oreoState = false;
@@ -1302,7 +1302,7 @@ public class PlayerCar : MonoBehaviour
 						CommonUtil.SetActiveRecursively(changeEffect, false);
 					}
 					dieStateTime = 0f;
-					delta3 = 0f;
+					delta = 0f;
 				}
 				else
 				{
@@ -1310,7 +1310,7 @@ public class PlayerCar : MonoBehaviour
 					showChange(5f, true);
 				}
 				trans.localScale = Vector3.one * 0.001f;
-				IceTimer.Start(delta3, 1, null, delegate
+				IceTimer.Start(delta, 1, null, delegate
 				{
 					oreoState = false;
 					changing = false;
@@ -1319,19 +1319,19 @@ public class PlayerCar : MonoBehaviour
 					{
 						CommonUtil.SetActiveRecursively(changeEffect, false);
 					}
-					Transform carTrans = ((Component)this).transform;
+					Transform carTrans = transform;
 					carTrans.localScale = originScale;
-					Vector3 pos3 = trans.position;
-					if (delta3 > 0.1f)
+					Vector3 pos = trans.position;
+					if (delta > 0.1f)
 					{
-						pos3 = changeEffect.transform.position;
+						pos = changeEffect.transform.position;
 					}
 					else
 					{
-						pos3.y = 0.2f;
+						pos.y = 0.2f;
 					}
-					pos3.y = 0.2f;
-					carTrans.position = pos3;
+					pos.y = 0.2f;
+					carTrans.position = pos;
 					carTrans.eulerAngles = Vector3.zero;
 					rigid.isKinematic = false;
 					if (!rigid.isKinematic)
@@ -1339,7 +1339,7 @@ public class PlayerCar : MonoBehaviour
 						rigid.velocity = Vector3.zero;
 						rigid.angularVelocity = Vector3.zero;
 					}
-					UnityEngine.Object.Destroy(((Component)trans).gameObject);
+					UnityEngine.Object.Destroy(trans.gameObject);
 					trans = carTrans;
 				}, true);
 			}
@@ -1385,7 +1385,7 @@ public class PlayerCar : MonoBehaviour
 			{
 				contraryOpTime = 0f;
 				contraryOpState = false;
-				CommonUtil.SetActiveSelf(((Component)dizzyStar).gameObject, false);
+				CommonUtil.SetActiveSelf(dizzyStar.gameObject, false);
 			}
 			else
 			{
@@ -1397,15 +1397,15 @@ public class PlayerCar : MonoBehaviour
 		}
 		if (magnetState)
 		{
-			Vector3 localEulerAngles2 = magnetModel.localEulerAngles;
-			localEulerAngles2.y += 5f;
-			magnetModel.localEulerAngles = localEulerAngles2;
+			Vector3 localEulerAngles = magnetModel.localEulerAngles;
+			localEulerAngles.y += 5f;
+			magnetModel.localEulerAngles = localEulerAngles;
 		}
 		if (shieldState)
 		{
-			Vector3 localEulerAngles3 = shieldModel.localEulerAngles;
-			localEulerAngles3.y += 10f;
-			shieldModel.localEulerAngles = localEulerAngles3;
+			Vector3 localEulerAngles = shieldModel.localEulerAngles;
+			localEulerAngles.y += 10f;
+			shieldModel.localEulerAngles = localEulerAngles;
 		}
 		if (weaponTest)
 		{
@@ -1413,7 +1413,7 @@ public class PlayerCar : MonoBehaviour
 			if (weaponTestTime > 10f && !changing)
 			{
 				weaponTestTime = 0f;
-				float delta4 = 0.3f;
+				float delta = 0.3f;
 				if (dying || showComplete)
 				{
 					weaponTest = false;
@@ -1423,7 +1423,7 @@ public class PlayerCar : MonoBehaviour
 						CommonUtil.SetActiveRecursively(changeEffect, false);
 					}
 					dieStateTime = 0f;
-					delta4 = 0f;
+					delta = 0f;
 				}
 				else
 				{
@@ -1431,11 +1431,11 @@ public class PlayerCar : MonoBehaviour
 					showChange(5f, true);
 				}
 				changeWeapon();
-				Vector3 pos2 = trans.position;
-				pos2.y = 100f;
-				trans.position = pos2;
+				Vector3 pos = trans.position;
+				pos.y = 100f;
+				trans.position = pos;
 				rigid.isKinematic = true;
-				IceTimer.Start(delta4, 1, null, delegate
+				IceTimer.Start(delta, 1, null, delegate
 				{
 					weaponTest = false;
 					changing = false;
@@ -1448,16 +1448,16 @@ public class PlayerCar : MonoBehaviour
 						if (!bottleState && !oreoState && !flashState)
 						{
 							rigid.isKinematic = false;
-							if (delta4 > 0.1f)
+							if (delta > 0.1f)
 							{
-								pos2 = changeEffect.transform.position;
+								pos = changeEffect.transform.position;
 							}
 							else
 							{
-								pos2 = trans.position;
+								pos = trans.position;
 							}
-							pos2.y = 0.2f;
-							trans.position = pos2;
+							pos.y = 0.2f;
+							trans.position = pos;
 						}
 						trans.eulerAngles = Vector3.zero;
 						if (!rigid.isKinematic)
@@ -1605,8 +1605,8 @@ public class PlayerCar : MonoBehaviour
 					oreoState = false;
 					oreoBody = null;
 					Transform oldTrans = trans;
-					trans = ((Component)this).transform;
-					UnityEngine.Object.Destroy(((Component)oldTrans).gameObject);
+					trans = transform;
+					UnityEngine.Object.Destroy(oldTrans.gameObject);
 				}
 				pos.y = 100f;
 				trans.position = pos;
@@ -1624,7 +1624,7 @@ public class PlayerCar : MonoBehaviour
 					// bottle state ends.
 					Transform bottle = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load("Props/Bottle"))).transform;
 					bottle.name = "Car";
-					((Component)bottle).gameObject.layer = LayerMask.NameToLayer("Player");
+					bottle.gameObject.layer = LayerMask.NameToLayer("Player");
 					bottle.eulerAngles = Vector3.zero;
 					pos = changeEffect.transform.position;
 					pos.y = 6f;
@@ -1652,8 +1652,8 @@ public class PlayerCar : MonoBehaviour
 				{
 					bottleState = false;
 					Transform oldTrans = trans;
-					trans = ((Component)this).transform;
-					UnityEngine.Object.Destroy(((Component)oldTrans).gameObject);
+					trans = transform;
+					UnityEngine.Object.Destroy(oldTrans.gameObject);
 				}
 				pos.y = 100f;
 				trans.position = pos;
@@ -1671,14 +1671,14 @@ public class PlayerCar : MonoBehaviour
 					Transform oreo = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load("Props/Oreo"))).transform;
 					// Any Item component on the prefab is removed, so the spawned copy acts only
 					// as the player's body.
-					Item item = ((Component)oreo).GetComponent<Item>();
+					Item item = oreo.GetComponent<Item>();
 					if (item != null)
 					{
 						UnityEngine.Object.Destroy(item);
 					}
 					oreoBody = oreo.Find("Body");
 					oreo.name = "Car";
-					((Component)oreo).gameObject.layer = LayerMask.NameToLayer("Player");
+					oreo.gameObject.layer = LayerMask.NameToLayer("Player");
 					pos = Vector3.zero;
 					pos.y = 180f;
 					oreo.localEulerAngles = pos;
@@ -1745,7 +1745,7 @@ public class PlayerCar : MonoBehaviour
 			contraryOpState = true;
 			bananaStateTime = 0f;
 			contraryOpTime = 0f;
-			CommonUtil.SetActiveSelf(((Component)dizzyStar).gameObject, true);
+			CommonUtil.SetActiveSelf(dizzyStar.gameObject, true);
 			GameUI.instance.resetProgress();
 			if (!bananaState)
 			{
@@ -1876,7 +1876,7 @@ public class PlayerCar : MonoBehaviour
 		else
 		{
 			// If the pool is empty, a new bullet of the current weapon type is made.
-			bullet = ((Component)(Transform)UnityEngine.Object.Instantiate(Bullets[weaponTestIndex])).GetComponent<Bullet>();
+			bullet = ((Transform)UnityEngine.Object.Instantiate(Bullets[weaponTestIndex])).GetComponent<Bullet>();
 		}
 		if (bullet != null)
 		{
@@ -1903,7 +1903,7 @@ public class PlayerCar : MonoBehaviour
 			// Contains guards against returning a bullet twice, which would hand it out twice.
 			if (!bulletPool.Contains(bullet))
 			{
-				CommonUtil.SetActiveRecursively(((Component)bullet).gameObject, false);
+				CommonUtil.SetActiveRecursively(bullet.gameObject, false);
 				bulletPool.Add(bullet);
 			}
 		}
@@ -1911,13 +1911,13 @@ public class PlayerCar : MonoBehaviour
 		{
 			if (!bulletTest1Pool.Contains(bullet))
 			{
-				CommonUtil.SetActiveRecursively(((Component)bullet).gameObject, false);
+				CommonUtil.SetActiveRecursively(bullet.gameObject, false);
 				bulletTest1Pool.Add(bullet);
 			}
 		}
 		else if (!bulletTest2Pool.Contains(bullet))
 		{
-			CommonUtil.SetActiveRecursively(((Component)bullet).gameObject, false);
+			CommonUtil.SetActiveRecursively(bullet.gameObject, false);
 			bulletTest2Pool.Add(bullet);
 		}
 	}
@@ -1925,7 +1925,7 @@ public class PlayerCar : MonoBehaviour
 	public void useMagnet()
 	{
 		magnetState = true;
-		CommonUtil.SetActiveRecursively(((Component)magnetModel).gameObject, true);
+		CommonUtil.SetActiveRecursively(magnetModel.gameObject, true);
 	}
 
 	public void useShield(bool use)
@@ -1936,7 +1936,7 @@ public class PlayerCar : MonoBehaviour
 		{
 			Go.killAllTweensWithTarget(shieldModel);
 			shieldModel.localScale = shieldOriginScale;
-			CommonUtil.SetActiveRecursively(((Component)shieldModel).gameObject, true);
+			CommonUtil.SetActiveRecursively(shieldModel.gameObject, true);
 		}
 		else
 		{
@@ -1946,7 +1946,7 @@ public class PlayerCar : MonoBehaviour
 			{
 				if (!shieldState)
 				{
-					CommonUtil.SetActiveRecursively(((Component)shieldModel).gameObject, false);
+					CommonUtil.SetActiveRecursively(shieldModel.gameObject, false);
 				}
 				shieldModel.localScale = shieldOriginScale;
 			});
@@ -2059,9 +2059,9 @@ public class PlayerCar : MonoBehaviour
 		weaponTestIndex = weaponIndex;
 		if (!(trans.Find("Weapon") == null))
 		{
-			CommonUtil.SetActiveRecursively(((Component)weapon).gameObject, false);
+			CommonUtil.SetActiveRecursively(weapon.gameObject, false);
 			weapon = weapon.parent.Find("Weapon" + weaponIndex);
-			CommonUtil.SetActiveRecursively(((Component)weapon).gameObject, true);
+			CommonUtil.SetActiveRecursively(weapon.gameObject, true);
 		}
 	}
 }

@@ -53,8 +53,8 @@ public class SettingDlg : BasePopupUI
         {
             this.finger.localPosition = this.fingerOriginPos;
             Vector3 localEulerAngles = this.gravityBtn.transform.localEulerAngles;
-            float num = Mathf.DeltaAngle(localEulerAngles.z, 0f);
-            if (num > 30f || num < -30f)
+            float angle = Mathf.DeltaAngle(localEulerAngles.z, 0f);
+            if (angle > 30f || angle < -30f)
             {
                 this.angleDis = -this.angleDis;
             }
