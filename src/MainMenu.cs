@@ -263,7 +263,7 @@ public class MainMenu : BaseUI {
                 Facade.Instance.SendNotification(Notifications.SHOW_SHOP);
                 break;
             case "MoreGame":
-                Application.OpenURL("http://game.189.cn/");
+                Application.OpenURL(Global.moreUrl);
                 break;
             case "Review":
                 Facade.Instance.SendNotification(Notifications.SHOW_REVIEW);

@@ -46,11 +46,11 @@ public sealed class TaltetixFacade{
             {
                 // The native Init receives the current Unity activity. Both wrappers are disposed
                 // after the call to release their Java references.
-                using (AndroidJavaClass cls4 = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+                using (AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
                 {
-                    using (AndroidJavaObject obj = cls4.GetStatic<AndroidJavaObject>("currentActivity"))
+                    using (AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity"))
                     {
-                        _class.CallStatic("Init", obj);
+                        _class.CallStatic("Init", activity);
                     }
                 }
             }
