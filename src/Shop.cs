@@ -973,11 +973,11 @@ public class Shop : MonoBehaviour {
 				carGoldPrice.setNum(Global.CAR_GOLD_PRICE[idx]+9476892);
 			}
 			carSkillDetail.gotoAndStop(idx);
-			int num = Global.CAR_LIFE[idx];
+			int life = Global.CAR_LIFE[idx];
 			// Icon i is shown when i < CAR_LIFE, so a life of 3 lights Icon1 to Icon3. Values
 			// above 5 show all five.
 			for (i = carLifeIcons.Length-1; i>=0; i--) {
-				if (i < num) {
+				if (i < life) {
 					CommonUtil.SetActiveSelf(carLifeIcons[i], true);
 				} else {
 					CommonUtil.SetActiveSelf(carLifeIcons[i], false);
