@@ -178,7 +178,7 @@ public class CompleteDlg : BasePopupUI
         {
             effectCamera = CompleteEffect.transform.parent.GetComponent<Camera>();
         }
-        SoundManager.PlaySound(5);
+        SoundManager.PlaySound((int)Global.GAME_SOUND.GameComplete);
         effectCamera.depth = 50;
 
         var trans = transform;
@@ -444,7 +444,7 @@ public class CompleteDlg : BasePopupUI
         switch (star)
         {
             case 1:
-                SoundManager.PlaySound(12);
+                SoundManager.PlaySound((int)Global.GAME_SOUND.Star1);
                 starSprite = star1.GetComponent<UISprite>();
                 starSprite.alpha = 0.5f;
                 Go.to(starSprite, 0.2f, new GoTweenConfig().floatProp("alpha", 1));
@@ -459,7 +459,7 @@ public class CompleteDlg : BasePopupUI
 
                 break;
             case 2:
-                SoundManager.PlaySound(12);
+                SoundManager.PlaySound((int)Global.GAME_SOUND.Star1);
                 starSprite = star1.GetComponent<UISprite>();
                 starSprite.alpha = 0.5f;
                 Go.to(starSprite, 0.2f, new GoTweenConfig().floatProp("alpha", 1));
@@ -469,7 +469,7 @@ public class CompleteDlg : BasePopupUI
                 CommonUtil.SetActiveSelf(star1.gameObject, true);
                 star1.scaleTo(0.3f, originScale).setOnCompleteHandler((t) =>
                 {
-                    SoundManager.PlaySound(13);
+                    SoundManager.PlaySound((int)Global.GAME_SOUND.Star2);
                     starSprite = star2.GetComponent<UISprite>();
                     starSprite.alpha = 0.5f;
                     Go.to(starSprite, 0.2f, new GoTweenConfig().floatProp("alpha", 1));
@@ -485,7 +485,7 @@ public class CompleteDlg : BasePopupUI
 
                 break;
             case 3:
-                SoundManager.PlaySound(12);
+                SoundManager.PlaySound((int)Global.GAME_SOUND.Star1);
                 starSprite = star1.GetComponent<UISprite>();
                 starSprite.alpha = 0.5f;
                 Go.to(starSprite, 0.2f, new GoTweenConfig().floatProp("alpha", 1));
@@ -495,7 +495,7 @@ public class CompleteDlg : BasePopupUI
                 CommonUtil.SetActiveSelf(star1.gameObject, true);
                 star1.scaleTo(0.3f, originScale).setOnCompleteHandler((t) =>
                 {
-                    SoundManager.PlaySound(13);
+                    SoundManager.PlaySound((int)Global.GAME_SOUND.Star2);
                     starSprite = star2.GetComponent<UISprite>();
                     starSprite.alpha = 0.5f;
                     Go.to(starSprite, 0.2f, new GoTweenConfig().floatProp("alpha", 1));
@@ -505,7 +505,7 @@ public class CompleteDlg : BasePopupUI
                     CommonUtil.SetActiveSelf(star2.gameObject, true);
                     star2.scaleTo(0.3f, originScale).setOnCompleteHandler((g) =>
                     {
-                        SoundManager.PlaySound(14);
+                        SoundManager.PlaySound((int)Global.GAME_SOUND.Star3);
                         starSprite = star3.GetComponent<UISprite>();
                         starSprite.alpha = 0.5f;
                         Go.to(starSprite, 0.2f, new GoTweenConfig().floatProp("alpha", 1));

@@ -51,7 +51,7 @@ public class FailedDlg : BasePopupUI
 
     public void OnClick()
     {
-        SoundManager.PlaySound(0);
+        SoundManager.PlaySound((int)Global.GAME_SOUND.Click);
         var btnName = UICamera.lastHit.transform.name;
         switch (btnName)
         {

@@ -137,7 +137,7 @@ public class Item : MonoBehaviour {
 							Go.killAllTweensWithTarget(camTrans);
 							switch(type){
 								case ITEM_TYPE.BOX:
-									SoundManager.PlaySound(19);
+									SoundManager.PlaySound((int)Global.GAME_SOUND.OtherProp);
 									if(partsDir==null){
 										initPartsDir(true);
 									}
@@ -147,7 +147,7 @@ public class Item : MonoBehaviour {
 									// lossLife (default -1) through flashCar.
 									if(!PlayerCar.oreoState){
 										Go.to(camTrans,0.2f,new GoTweenConfig().shake(shakePos,GoShakeType.Position,1,true));
-										SoundManager.PlaySound(17);
+										SoundManager.PlaySound((int)Global.GAME_SOUND.Hurt);
 										player.flashCar(lossLife,false);
 									}
 									if(partsDir==null){
@@ -169,7 +169,7 @@ public class Item : MonoBehaviour {
 									rigid.constraints=RigidbodyConstraints.None;
 									if(!PlayerCar.oreoState){
 										Go.to(camTrans,0.2f,new GoTweenConfig().shake(shakePos,GoShakeType.Position,1,true));
-										SoundManager.PlaySound(17);
+										SoundManager.PlaySound((int)Global.GAME_SOUND.Hurt);
 										player.flashCar(lossLife,false);
 										tempScore=0;
 									}
@@ -180,7 +180,7 @@ public class Item : MonoBehaviour {
 								case ITEM_TYPE.SUGAR_BALL:
 									if(!PlayerCar.oreoState){
 										Go.to(camTrans,0.2f,new GoTweenConfig().shake(shakePos,GoShakeType.Position,1,true));
-										SoundManager.PlaySound(17);
+										SoundManager.PlaySound((int)Global.GAME_SOUND.Hurt);
 										player.flashCar(lossLife,false);
 										tempScore=0;
 									}else{
@@ -190,7 +190,7 @@ public class Item : MonoBehaviour {
 								default:
 									if(!PlayerCar.oreoState){
 											Go.to(camTrans,0.2f,new GoTweenConfig().shake(shakePos,GoShakeType.Position,1,true));
-											SoundManager.PlaySound(17);
+											SoundManager.PlaySound((int)Global.GAME_SOUND.Hurt);
 											player.flashCar(lossLife,false);
 											// Hitting an obstacle never awards points, but a
 											// negative score still stands as a penalty.
@@ -316,13 +316,13 @@ public class Item : MonoBehaviour {
 						if(PlayerCar.bottleState||PlayerCar.oreoState){
 							if(bounds.Intersects(player.trans.collider.bounds)){
 								hited=true;
-								SoundManager.PlaySound(7);
+								SoundManager.PlaySound((int)Global.GAME_SOUND.Coin);
 									CommonUtil.SetActiveSelf(propEffect,false);
 							}
 						}else{
 							if(bounds.Intersects(player.collider.bounds)){
 								hited=true;
-								SoundManager.PlaySound(7);
+								SoundManager.PlaySound((int)Global.GAME_SOUND.Coin);
 									CommonUtil.SetActiveSelf(propEffect,false);
 							}
 						}
@@ -450,7 +450,7 @@ public class Item : MonoBehaviour {
 					break;
 				case ITEM_TYPE.CHANGE_SMALL:
 					if(!hited && !PlayerCar.smallState && bounds.Intersects(player.collider.bounds)){
-						SoundManager.PlaySound(19);
+						SoundManager.PlaySound((int)Global.GAME_SOUND.OtherProp);
 						hited=true;
 						player.changeSmall();
 						return true;
@@ -463,13 +463,13 @@ public class Item : MonoBehaviour {
 						hited=true;
 						Go.killAllTweensWithTarget(camTrans);
 						Go.to(camTrans,0.2f,new GoTweenConfig().shake(shakePos,GoShakeType.Position,1,true));
-						SoundManager.PlaySound(17);
+						SoundManager.PlaySound((int)Global.GAME_SOUND.Hurt);
 						player.flashCar(lossLife,false);
 					}
 					break;
 				case ITEM_TYPE.CHANGE_BOTTLE:
 					if(!hited && bounds.Intersects(player.collider.bounds)){
-						SoundManager.PlaySound(19);
+						SoundManager.PlaySound((int)Global.GAME_SOUND.OtherProp);
 						hited=true;
 						player.changeBottle();
 						return true;
@@ -477,7 +477,7 @@ public class Item : MonoBehaviour {
 					break;
 				case ITEM_TYPE.CHANGE_AREO:
 					if(!hited && bounds.Intersects(player.collider.bounds)){
-						SoundManager.PlaySound(19);
+						SoundManager.PlaySound((int)Global.GAME_SOUND.OtherProp);
 						hited=true;
 						player.changeOreo();
 						return true;
@@ -502,7 +502,7 @@ public class Item : MonoBehaviour {
 					break;
 				case ITEM_TYPE.BANANA:
 					if(!hited && bounds.Intersects(player.collider.bounds)){
-						SoundManager.PlaySound(18);
+						SoundManager.PlaySound((int)Global.GAME_SOUND.Dizzy);
 						hited=true;
 						player.eatBanana();
 						return true;
@@ -511,7 +511,7 @@ public class Item : MonoBehaviour {
 				case ITEM_TYPE.HELP_TRIGGER:
 					if(!hited){
 						if(bounds.Intersects(player.collider.bounds)){
-							SoundManager.PlaySound(19);
+							SoundManager.PlaySound((int)Global.GAME_SOUND.OtherProp);
 							hited=true;
 							// The same help is not shown twice in a row. Ids 100 and 101 get
 							// forced help, and any other id is sent as SHOW_HELP.
@@ -536,7 +536,7 @@ public class Item : MonoBehaviour {
 				case ITEM_TYPE.MAGNET:
 					if(!hited){
 						if(bounds.Intersects(player.collider.bounds)){
-							SoundManager.PlaySound(19);
+							SoundManager.PlaySound((int)Global.GAME_SOUND.OtherProp);
 							hited=true;
 							player.eatMagnet();
 							return true;
@@ -550,7 +550,7 @@ public class Item : MonoBehaviour {
 				case ITEM_TYPE.TOMATO:
 					if(!hited){
 						if(bounds.Intersects(player.collider.bounds)){
-							SoundManager.PlaySound(19);
+							SoundManager.PlaySound((int)Global.GAME_SOUND.OtherProp);
 							hited=true;
 							if(GameUI.TomatoBomb==null)
 								GameUI.TomatoBomb=Resources.Load("Effect/TomatoBomb");
@@ -586,7 +586,7 @@ public class Item : MonoBehaviour {
 					break;
 				case ITEM_TYPE.BALLOON:
 					if(!hited && bounds.Intersects(player.collider.bounds)){
-						SoundManager.PlaySound(9);
+						SoundManager.PlaySound((int)Global.GAME_SOUND.Balloon);
 						hited=true;
 						GameUI.instance.showBalloon(trans.position);
 						if(score>0)
@@ -596,7 +596,7 @@ public class Item : MonoBehaviour {
 					break;
 				case ITEM_TYPE.SCENE_TURN_TRIGGER:
 					if(!hited && bounds.Intersects(player.collider.bounds)){
-						SoundManager.PlaySound(19);
+						SoundManager.PlaySound((int)Global.GAME_SOUND.OtherProp);
 						hited=true;
 						//1.切换当前场景和下一个场景,使得下个场景做为当前场景.
 						Game.instance.rotateScenes();
@@ -778,7 +778,7 @@ public class Item : MonoBehaviour {
 		blood=(int)(blood-damage);
 		if(blood<=0){
 			if(type!=ITEM_TYPE.BALLOON){
-				SoundManager.PlaySound(10);
+				SoundManager.PlaySound((int)Global.GAME_SOUND.Explode);
 				if(GameUI.TNTBomb==null)
 					GameUI.TNTBomb=Resources.Load("Effect/TNTBoxBomb");
 				Transform chip;
@@ -797,7 +797,7 @@ public class Item : MonoBehaviour {
 				chip.position=trans.position;
 				bombList.Add(chip);
 			}else{
-				SoundManager.PlaySound(9);
+				SoundManager.PlaySound((int)Global.GAME_SOUND.Balloon);
 			}
 			// The item is recycled before the score popup is shown, but trans.position is still
 			// read after the recycle.

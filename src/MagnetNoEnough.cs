@@ -85,7 +85,7 @@ public class MagnetNoEnough : BasePopupUI
 				buy(2);
 				break;
             case "Close":
-                SoundManager.PlaySound(0);
+                SoundManager.PlaySound((int)Global.GAME_SOUND.Click);
                 Hide();
                 // As in Show, the game is resumed only when one exists.
                 if (Game.instance != null)
@@ -106,7 +106,7 @@ public class MagnetNoEnough : BasePopupUI
 
     void buy(int id)
     {
-		SoundManager.PlaySound(1);
+		SoundManager.PlaySound((int)Global.GAME_SOUND.Buy);
         LocalDB.resetGold();
         Hide();
         // gold is reloaded first so the comparison uses the stored value.

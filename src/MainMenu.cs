@@ -249,7 +249,7 @@ public class MainMenu : BaseUI {
             return;
         }
 
-        SoundManager.PlaySound(0, -1);
+        SoundManager.PlaySound((int)Global.MAIN_MENU_SOUND.Click);
 
         string name = UICamera.lastHit.transform.name;
         switch (name) {

@@ -1084,7 +1084,7 @@ public class PlayerCar : MonoBehaviour
 			CommonUtil.SetActiveSelf(shadow.gameObject, false);
 			CommonUtil.SetActiveSelf(dizzyStar.gameObject, false);
 		}
-		SoundManager.PlaySound(10, -1f, false, 0f);
+		SoundManager.PlaySound((int)Global.GAME_SOUND.Explode);
 	}
 
 	private void updateState()
@@ -1504,7 +1504,7 @@ public class PlayerCar : MonoBehaviour
 		// The shield takes the hit in place of a life.
 		if (shieldState)
 		{
-			SoundManager.PlaySound(15, -1f, false, 0f);
+			SoundManager.PlaySound((int)Global.GAME_SOUND.ShieldBreak);
 			useShield(false);
 			GameUI.instance.startShieldTip();
 		}
@@ -1838,7 +1838,7 @@ public class PlayerCar : MonoBehaviour
 
 	private void shoot()
 	{
-		SoundManager.PlaySound(shootSound, -1f, false, 0f);
+		SoundManager.PlaySound(shootSound);
 		Bullet bullet = null;
 		int count = 0;
 		int testPool = -1;

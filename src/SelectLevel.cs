@@ -224,7 +224,7 @@ public class SelectLevel : BaseUI
         {
             return;
         }
-        SoundManager.PlaySound(0, -1f, false, 0f);
+        SoundManager.PlaySound((int)Global.SELECT_LEVEL_SOUND.Click);
         string name = UICamera.lastHit.transform.name;
         string[] parts = name.Split('_');
         // Only names with exactly one '_' and a leading digit count as level items. For example,

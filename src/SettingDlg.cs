@@ -120,7 +120,7 @@ public class SettingDlg : BasePopupUI
 
     public void OnClick()
     {
-        SoundManager.PlaySound(0, -1f, false, 0f);
+        SoundManager.PlaySound((int)Global.MAIN_MENU_SOUND.Click);
         string name = UICamera.lastHit.transform.name;
         switch (name)
         {

@@ -89,7 +89,7 @@ public class ShieldNoEnough : BasePopupUI
                 return;
 
             case "Close":
-                SoundManager.PlaySound(0, -1f, false, 0f);
+                SoundManager.PlaySound((int)Global.GAME_SOUND.Click);
                 this.Hide();
                 // As in Show, the game is resumed only when one exists.
                 if (Game.instance != null)
@@ -113,7 +113,7 @@ public class ShieldNoEnough : BasePopupUI
 
     private void buy(int id)
     {
-        SoundManager.PlaySound(1, -1f, false, 0f);
+        SoundManager.PlaySound((int)Global.GAME_SOUND.Buy);
         // Gold is reloaded before the price check. The popup closes whether or not the purchase
         // goes through.
         LocalDB.resetGold();
