@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using NorvaDex.Patterns;
 using NorvaDex.Utils;
@@ -192,7 +191,7 @@ public class PlayerCar : MonoBehaviour
 		cubeLayer = LayerMask.NameToLayer("Cube");
 		mouseDown = false;
 		shootTime = 0f;
-		((Behaviour)this).enabled = true;
+		enabled = true;
 		partsDir = null;
 		secondSkillId = LocalDB.carSkill2Id[LocalDB.curCarIdx];
 		// Car index 5, or a second skill with id 5, starts each run with the shield already on.
@@ -982,7 +981,7 @@ public class PlayerCar : MonoBehaviour
 			smallStateTime = 10000f;
 		}
 		bananaState = (contraryOpState = false);
-		trans.eulerAnglesTo(0.5f, position, false).setOnCompleteHandler((Action<AbstractGoTween>)delegate
+		trans.eulerAnglesTo(0.5f, position, false).setOnCompleteHandler(delegate
 		{
 			float x = 0f;
 			// With shopShowSecretCar, x is 0, so there is never a secret-car roll. Otherwise x
@@ -1890,7 +1889,7 @@ public class PlayerCar : MonoBehaviour
 		position.z -= weaponShakeDis;
 		// Recoil moves the weapon back by weaponShakeDis over 0.1 s, then returns it over 0.1 s.
 		// For example, weapon 2 moves back 1 + 2 * 0.5 = 2 units.
-		weapon.localPositionTo(0.1f, position, false).setOnCompleteHandler((Action<AbstractGoTween>)delegate
+		weapon.localPositionTo(0.1f, position, false).setOnCompleteHandler(delegate
 		{
 			weapon.localPositionTo(0.1f, originPos, false);
 		});
@@ -1942,7 +1941,7 @@ public class PlayerCar : MonoBehaviour
 		{
 			// The shield expands to 11 times its size before hiding. If it was turned back on
 			// during the tween, it stays visible.
-			shieldModel.scaleTo(0.5f, shieldOriginScale * 11f, false).setOnCompleteHandler((Action<AbstractGoTween>)delegate
+			shieldModel.scaleTo(0.5f, shieldOriginScale * 11f, false).setOnCompleteHandler(delegate
 			{
 				if (!shieldState)
 				{
