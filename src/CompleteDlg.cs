@@ -179,7 +179,7 @@ public class CompleteDlg : BasePopupUI
             effectCamera = CompleteEffect.transform.parent.GetComponent<Camera>();
         }
         SoundManager.PlaySound((int)Global.GAME_SOUND.GameComplete);
-        effectCamera.depth = 50;
+        effectCamera.depth = Global.UI_EFFECT_CAMERA_DEPATH;
 
         var trans = transform;
 

@@ -68,7 +68,7 @@ public class Game : MonoBehaviour
 
 	void Awake()
 	{
-		Application.targetFrameRate = 30;
+		Application.targetFrameRate = Global.FRAME_RATE;
 		//初始化数据
 		string[] sp = LevelItem.clickedItemName.Split('_');
 		if(sp.Length == 2)

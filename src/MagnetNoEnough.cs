@@ -61,8 +61,8 @@ public class MagnetNoEnough : BasePopupUI
         goldNum2.setNum(Global.MAGNET_PRICE[1] + 9476892);
         goldNum3.setNum(Global.MAGNET_PRICE[2] + 9476892);
 
-        // The effect camera is raised to depth 25 so that the spinning models draw above the UI.
-        effectCamera.depth = 25f;
+        // The effect camera is raised to the tool depth so that the spinning models draw above the UI.
+        effectCamera.depth = Global.TOOL_EFFECT_CAMERA_DEPATH;
         CommonUtil.SetActiveRecursively(magnetModel1.gameObject, true);
         CommonUtil.SetActiveRecursively(magnetModel2.gameObject, true);
         CommonUtil.SetActiveRecursively(magnetModel3.gameObject, true);

@@ -41,7 +41,7 @@ public class MainMenu : BaseUI {
 
         LocalDB.Init();
 
-        Application.targetFrameRate = 30;
+        Application.targetFrameRate = Global.FRAME_RATE;
 
         Transform trans = transform;
         title = trans.Find("Title");

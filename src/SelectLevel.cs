@@ -90,10 +90,10 @@ public class SelectLevel : BaseUI
         // The drag area is the scroll collider centred in an 800x480 layout, scaled to screen
         // pixels. Example: collider width 600 and scaleX 1.5 give minX (800 - 600) * 0.5 * 1.5 =
         // 150 and maxX 800 * 1.5 - 150 = 1050.
-        this.mouseMinX = (800f - size.x) * 0.5f * LocalDB.scaleX;
-        this.mouseMaxX = 800f * LocalDB.scaleX - this.mouseMinX;
-        this.mouseMinY = (480f - size.y) * 0.5f * LocalDB.scaleY;
-        this.mouseMaxY = 480f * LocalDB.scaleY - this.mouseMinY;
+        this.mouseMinX = (Global.SCR_WIDTH - size.x) * 0.5f * LocalDB.scaleX;
+        this.mouseMaxX = Global.SCR_WIDTH * LocalDB.scaleX - this.mouseMinX;
+        this.mouseMinY = (Global.SCR_HEIGHT - size.y) * 0.5f * LocalDB.scaleY;
+        this.mouseMaxY = Global.SCR_HEIGHT * LocalDB.scaleY - this.mouseMinY;
         parent = transform.Find("SceneLock");
         this.sceneLock = parent.gameObject;
         this.curStarNum = parent.Find("CurStar").GetComponent<AnimNum>();
@@ -199,17 +199,17 @@ public class SelectLevel : BaseUI
         Object.Destroy(itemY.gameObject);
         LevelItem.initPos = localPosition;
 
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < Global.TOTAL_SCENE; i++)
         {
             // Page i is drawn i * 800 to the right, so the strip rests at x = -i * 800 to show it.
             float levelDis = i * 800f;
             this.levelsPosX[i] = -levelDis;
 
-            for (int j = 0; j < 3; j++)
+            for (int j = 0; j < Global.LEVEL_ROW; j++)
             {
-                for (int k = 0; k < 5; k++)
+                for (int k = 0; k < Global.LEVEL_COLUMN; k++)
                 {
-                    this.items[i, j * 5 + k] = new LevelItem((Transform)Object.Instantiate(item), parent, i, j, k, levelDis);
+                    this.items[i, j * Global.LEVEL_COLUMN + k] = new LevelItem((Transform)Object.Instantiate(item), parent, i, j, k, levelDis);
                 }
             }
         }
@@ -504,7 +504,7 @@ internal class LevelItem
         trans.localScale = LevelItem.initScale;
         this.trans = trans;
         this.bigLevel = bigLevel;
-        this.subLevel = row * 5 + column;
+        this.subLevel = row * Global.LEVEL_COLUMN + column;
         // SelectLevel.OnClick parses this name; page 2, row 1, column 3 is "2_8".
         trans.name = bigLevel + "_" + this.subLevel;
         this.init();

@@ -62,8 +62,8 @@ public class ShieldNoEnough : BasePopupUI
         this.goldNum1.setNum(Global.SHIELD_PRICE[0] - -9476892);
         this.goldNum2.setNum(Global.SHIELD_PRICE[1] - -9476892);
         this.goldNum3.setNum(Global.SHIELD_PRICE[2] - -9476892);
-        // Depth 25 makes the effect camera draw after cameras of lower depth.
-        this.effectCamera.depth = 25f;
+        // The tool effect camera's depth makes it draw after cameras of lower depth.
+        this.effectCamera.depth = Global.TOOL_EFFECT_CAMERA_DEPATH;
         CommonUtil.SetActiveRecursively(this.shieldModel1.gameObject, true);
         CommonUtil.SetActiveRecursively(this.shieldModel2.gameObject, true);
         CommonUtil.SetActiveRecursively(this.shieldModel3.gameObject, true);

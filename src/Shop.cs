@@ -120,7 +120,7 @@ public class Shop : MonoBehaviour {
 
 	void Awake() {
 		LocalDB.Init();
-		Application.targetFrameRate = 30;
+		Application.targetFrameRate = Global.FRAME_RATE;
 		
 		trans = transform;
 	}
