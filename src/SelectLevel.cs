@@ -1,5 +1,6 @@
-using System.Collections;
 using System.Collections.Generic;
+using NorvaDex.Interfaces;
+using NorvaDex.Patterns;
 using NorvaDex.Utils;
 using UnityEngine;
 
@@ -102,7 +103,7 @@ public class SelectLevel : BaseUI
 
     private void Start()
     {
-        NorvaDex.Patterns.Facade.Instance.RegisterMediator(new SelectLevelMediator(this));
+        Facade.Instance.RegisterMediator(new SelectLevelMediator(this));
     }
 
     // A press, a release or a key counts for one frame, so they are read each frame.
@@ -110,7 +111,7 @@ public class SelectLevel : BaseUI
     {
         if (Input.GetKeyDown(KeyCode.Escape))
         {
-            NorvaDex.Patterns.Facade.Instance.SendNotification(Notifications.SHOW_MAIN);
+            Facade.Instance.SendNotification(Notifications.SHOW_MAIN);
             return;
         }
         Vector3 mousePosition = Input.mousePosition;
@@ -248,7 +249,7 @@ public class SelectLevel : BaseUI
                 return;
 
             case "Back":
-                NorvaDex.Patterns.Facade.Instance.SendNotification(Notifications.SHOW_MAIN, this);
+                Facade.Instance.SendNotification(Notifications.SHOW_MAIN, this);
                 return;
 
             case LEVEL_ITEM_NAME:
@@ -270,7 +271,7 @@ public class SelectLevel : BaseUI
                 return;
 
             case "Shop":
-                NorvaDex.Patterns.Facade.Instance.SendNotification(Notifications.SHOW_SHOP);
+                Facade.Instance.SendNotification(Notifications.SHOW_SHOP);
                 return;
 
             default:
@@ -311,7 +312,7 @@ public class SelectLevel : BaseUI
                 // a normal level tap takes.
                 if (GiftDlg.enterGame)
                 {
-                    NorvaDex.Patterns.Facade.Instance.SendNotification(Notifications.SHOW_SHOP, false);
+                    Facade.Instance.SendNotification(Notifications.SHOW_SHOP, false);
                 }
                 break;
 
@@ -322,7 +323,7 @@ public class SelectLevel : BaseUI
                 LocalDB.updateGold(5000);
                 // Product 1 marks item "0_2" as clicked and loads scene "lv0" directly.
                 LevelItem.clickedItemName = "0_2";
-                NorvaDex.Patterns.Facade.Instance.SendNotification(Notifications.ENTER_GAME, "lv" + 0);
+                Facade.Instance.SendNotification(Notifications.ENTER_GAME, "lv" + 0);
                 break;
 
             case 6:
@@ -337,7 +338,7 @@ public class SelectLevel : BaseUI
 
             case 7:
                 LocalDB.updateSecretCar(true);
-                NorvaDex.Patterns.Facade.Instance.SendNotification(Notifications.SHOW_COMPLETE_DLG, true);
+                Facade.Instance.SendNotification(Notifications.SHOW_COMPLETE_DLG, true);
                 break;
         }
         // enterGame is cleared after every result, so a later payment does not carry on into a
@@ -352,7 +353,7 @@ public class SelectLevel : BaseUI
         // If gift product 5 fails after a level tap, the player still goes on through SHOW_SHOP.
         if (idx == 5 && GiftDlg.enterGame)
         {
-            NorvaDex.Patterns.Facade.Instance.SendNotification(Notifications.SHOW_SHOP, false);
+            Facade.Instance.SendNotification(Notifications.SHOW_SHOP, false);
         }
         GiftDlg.enterGame = false;
         Debug.Log("SelectLevel.receivePaymentFail");
@@ -659,11 +660,11 @@ internal class LevelItem
         if (LocalDB.maxBigLevel == 0 && LocalDB.maxSubLevel == this.subLevel && this.subLevel == 3)
         {
             GiftDlg.enterGame = true;
-            NorvaDex.Patterns.Facade.Instance.SendNotification(Notifications.SHOW_GIFT_DLG);
+            Facade.Instance.SendNotification(Notifications.SHOW_GIFT_DLG);
         }
         else
         {
-            NorvaDex.Patterns.Facade.Instance.SendNotification(Notifications.SHOW_SHOP, false);
+            Facade.Instance.SendNotification(Notifications.SHOW_SHOP, false);
         }
     }
 }
@@ -672,7 +673,7 @@ internal class LevelItem
 /// Relays notifications to the SelectLevel screen. It finds the shared popups by absolute path, so
 /// that hierarchy must exist when it is built.
 /// </summary>
-public class SelectLevelMediator : NorvaDex.Patterns.Mediator
+public class SelectLevelMediator : Mediator
 {
     private SelectLevel selectLevel;
     private Loading loading;
@@ -714,7 +715,7 @@ public class SelectLevelMediator : NorvaDex.Patterns.Mediator
     /// Every case that leaves the scene removes the mediator before loading, so it stops receiving
     /// notifications.
     /// </summary>
-    public override void HandleNotification(NorvaDex.Interfaces.INotification notification)
+    public override void HandleNotification(INotification notification)
     {
         object body = notification.Body;
         int name = notification.Name;
@@ -725,12 +726,12 @@ public class SelectLevelMediator : NorvaDex.Patterns.Mediator
                 return;
 
             case Notifications.SHOW_MAIN:
-                NorvaDex.Patterns.Facade.Instance.RemoveMediator(this.MediatorName);
+                Facade.Instance.RemoveMediator(this.MediatorName);
                 this.loading.Load("MainMenu");
                 return;
 
             case Notifications.ENTER_GAME:
-                NorvaDex.Patterns.Facade.Instance.RemoveMediator(this.MediatorName);
+                Facade.Instance.RemoveMediator(this.MediatorName);
                 this.loading.Load(body.ToString());
                 return;
 
@@ -745,7 +746,7 @@ public class SelectLevelMediator : NorvaDex.Patterns.Mediator
                     Global.shopShowAllBtn = (bool)body;
                 }
                 Global.shopFromScene = "SelectLevel";
-                NorvaDex.Patterns.Facade.Instance.RemoveMediator(this.MediatorName);
+                Facade.Instance.RemoveMediator(this.MediatorName);
                 this.loading.Load("Shop");
                 return;
 
@@ -759,7 +760,7 @@ public class SelectLevelMediator : NorvaDex.Patterns.Mediator
                 return;
 
             case Notifications.SHOW_PAYMENT_DLG:
-                NorvaDex.Patterns.Facade.Instance.RemoveMediator(this.MediatorName);
+                Facade.Instance.RemoveMediator(this.MediatorName);
                 this.loading.Load("Payment");
                 return;
 

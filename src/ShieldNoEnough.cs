@@ -1,3 +1,4 @@
+using NorvaDex.Patterns;
 using NorvaDex.Utils;
 using UnityEngine;
 
@@ -133,6 +134,6 @@ public class ShieldNoEnough : BasePopupUI
             Game.instance.resume(true);
             return;
         }
-        NorvaDex.Patterns.Facade.Instance.SendNotification(Notifications.SHOW_GOLD_NO_ENOUGH, Notifications.SHOW_SHIELD_NO_ENOUGH);
+        Facade.Instance.SendNotification(Notifications.SHOW_GOLD_NO_ENOUGH, Notifications.SHOW_SHIELD_NO_ENOUGH);
     }
 }
