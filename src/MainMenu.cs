@@ -306,7 +306,7 @@ public class MainMenu : BaseUI {
             case 5:
                 LocalDB.updateMagnet(10);
                 LocalDB.updateShield(10);
-                LocalDB.updateGold(100000);
+                LocalDB.updateGold(Global.BUY_FROM_GIFT_GOLD);
                 break;
             case 1:
                 LocalDB.updateActive(true);

@@ -138,7 +138,7 @@ public class PaymentDlg : BasePopupUI {
             case Global.BUY_GIFT_PACKAGE:
                 LocalDB.updateMagnet(10);
                 LocalDB.updateShield(10);
-                LocalDB.updateGold(100000);
+                LocalDB.updateGold(Global.BUY_FROM_GIFT_GOLD);
                 break;
             case Global.BUY_ACTIVE:
                 LocalDB.updateActive(true);

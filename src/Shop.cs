@@ -600,7 +600,7 @@ public class Shop : MonoBehaviour {
 		case Global.BUY_GIFT_PACKAGE:
 			LocalDB.updateMagnet(10);
 			LocalDB.updateShield(10);
-			LocalDB.updateGold(100000);
+			LocalDB.updateGold(Global.BUY_FROM_GIFT_GOLD);
 			updatePropNums();
 			totalGold.setNum(LocalDB.gold);
 			break;
