@@ -75,7 +75,7 @@ public class SelectLevel : BaseUI
         Transform parent = transform.Find("Page");
         Vector3 localPosition = this.scenes.localPosition;
 
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < Global.TOTAL_SCENE; i++)
         {
             this.pageIconX[i] = parent.Find("Page" + (i + 1)).localPosition.x;
             localPosition.z = -pageGap * i;
