@@ -122,7 +122,7 @@ public class GameUIMediator : Mediator
 
             case Notifications.SHOW_COMPLETE_DLG:
                 // A null body means true; any other body must be a bool or the cast throws.
-                complete.Show((bool)(body != null ? (bool)body : true));
+                complete.Show(body != null ? (bool)body : true);
                 break;
 
             case Notifications.ENTER_GAME:
