@@ -1,4 +1,3 @@
-using NorvaDex.Utils;
 using UnityEngine;
 
 /// <summary>
